@@ -1,4 +1,4 @@
-using Evrerel.SolarWalk.States;
+using static Evrerel.SolarWalk.States;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

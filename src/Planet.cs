@@ -1883,7 +1883,7 @@ public class Planet : MonoBehaviour, IInfoObject
             }
             else
             {
-                var reTangent = ((SolarCameraManager)SolarSystem.Instance.SolarCameraManager).InverseTangent;
+                var reTangent = ((CameraManager)SolarSystem.Instance.SolarCameraManager).InverseTangent;
                 var r1 = reTangent * _trajectory.OrbitSize * LocalMultiplier * GlobalMultiplier;
                 // r is the orbit's apparent size as a fraction of the view half-width at the
                 // parent's distance.
@@ -2094,7 +2094,7 @@ public class Planet : MonoBehaviour, IInfoObject
                     }
                 }
 
-                var t = ((SolarCameraManager)SolarSystem.Instance.SolarCameraManager).InverseTangent;
+                var t = ((CameraManager)SolarSystem.Instance.SolarCameraManager).InverseTangent;
                 // r1 is roughly how many ring radii fit into the visible half-width at this
                 // distance. The material index is floor(log2(ceil(r1))), clamped to 0..4. For r1 =
                 // 5.3, ceil gives 6, log2 is about 2.58, and the index is 2.

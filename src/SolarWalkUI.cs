@@ -307,7 +307,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 
 		Audio.PlayClick();
 		Evrerel.Analytics.LogEvent("Click", "Target", SelectedPlanet.transform.name);
-		SolarSystem.Instance.SetSelectedPlanet(SelectedPlanet, true);
+		SolarSystem.Instance.SetSelectedPlanet(SelectedPlanet, true, false);
 	}
 
 	// Info button callback, show/hide GUI panel with planet parameters
@@ -776,7 +776,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 	void SetIsAnaglyphMode(bool value) {		
 		Evrerel.Analytics.LogEvent("Menu", "Settings", "Anaglyph");
 		Evrerel.Analytics.LogEvent("Anaglyph", "Sound", value.ToString());
-		Evrerel.SolarWalk.States.displayMode = value ? Evrerel.SolarWalk.States.DisplayMode.Anaglyph : Evrerel.SolarWalk.States.DisplayMode.Normal;
+		Evrerel.SolarWalk.States.displayMode = value ? Evrerel.SolarWalk.States.DisplayMode.Anaglyph : Evrerel.SolarWalk.States.DisplayMode.Plain;
 	}
 
 	void SetIsMusicEnabled(bool value) {

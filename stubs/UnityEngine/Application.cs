@@ -30,9 +30,8 @@ namespace UnityEngine
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static string persistentDataPath { get { return Made(persistentPath ?? Path.Combine(AppContext.BaseDirectory, "persistent")); } }
 		public static string temporaryCachePath { get { return Made(Path.Combine(persistentDataPath, "cache")); } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static string productName { get { return "Orrery"; } }
 		public static string identifier { get { return "com.example.orrery"; } }
 		public static string version { get { return "1.0"; } }

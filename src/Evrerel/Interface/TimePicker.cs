@@ -110,7 +110,7 @@ namespace Evrerel.Interface
 			else if (mode == 1) SelectedMode = "month";
 			else if (mode == 2) SelectedMode = "day";
 			else if (mode == 3) SelectedMode = "hour";
-			else                SelectedMode = "second";
+			else                SelectedMode = "minute";
 		}
 
 		public string SelectedMode

@@ -1,0 +1,8 @@
+namespace Evrerel
+{
+	public class FloatRange
+	{
+		public float Min;
+		public float Max = 1;
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for the platform web view (the maker's WebView door): it logs the pages it is asked to show.
+using UnityEngine;
+
+namespace Evrerel.Interface
+{
+	public class WebView : Control
+	{
+		public void Init()
+		{
+			Debug.Log("Web view stand-in: created");
+		}
+
+		public void LoadURL(string url)
+		{
+			Debug.Log("Web view stand-in: load " + url);
+		}
+
+		public void SetVisibility(bool visible)
+		{
+			Debug.Log("Web view stand-in: " + (visible ? "shown" : "hidden"));
+		}
+	}
+}
