@@ -101,6 +101,17 @@ namespace Example
 					Screen.SetResolution(Screen.height, Screen.width, true);
 					Frames(1);
 					return true;
+				case "display":
+					if (p[1] == "off")
+					{
+						Display.Disconnect();
+					}
+					else
+					{
+						Display.Connect((int)F(p[1]), (int)F(p[2]));
+					}
+					Frames(1);
+					return true;
 				case "quit":
 					Application.Quit();
 					return true;

@@ -44,6 +44,8 @@ namespace Example
 			effects.AddComponent<CamerasEffectsManager>().simpleMat = new Material(Shader.Find("Simple"));
 
 			GameObject panels = Make("PanelManager", null);
+			panels.layer = interfaceLayer;
+			panels.transform.position = new Vector3(0, 0, 10);
 			PanelManager panelManager = panels.AddComponent<PanelManager>();
 			AlertManager alertManager = panels.AddComponent<AlertManager>();
 

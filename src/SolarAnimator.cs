@@ -176,7 +176,7 @@ public class SolarAnimator : MonoBehaviour
             }
             AnimatePlanet(clip, p, true, timeStart, timeEnd);
         }
-        clip.SetCurve("UnityInfo", typeof(Material), "_Color.a",
+        clip.SetCurve("StereoInfo", typeof(Material), "_Color.a",
                       AnimationCurve.EaseInOut(0.0f, 1f, timeEnd, 0.0f));
         // Halfway through, the shown state switches to orrery, so the UI changes while the camera
         // is zoomed out.

@@ -36,7 +36,7 @@ public static class TimeMachineManager
     static void CatchUp()
     {
         int frame = Time.frameCount;
-        double elapsed = _lastFrame < 0 ? 0 : (frame - _lastFrame) * (double)Time.deltaTime;
+        double elapsed = _lastFrame < 0 || frame < _lastFrame ? 0 : (frame - _lastFrame) * (double)Time.deltaTime;
         _lastFrame = frame;
         if (_paused)
         {

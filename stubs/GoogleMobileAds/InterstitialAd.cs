@@ -6,7 +6,8 @@ namespace GoogleMobileAds.Api
 {
 	/// <summary>
 	/// One interstitial unit. LoadAd raises OnAdFailedToLoad ("No fill"); with TestFill set it raises
-	/// OnAdLoaded, and Show then raises OnAdOpening and OnAdClosed. An ad is shown once.
+	/// OnAdLoaded, and Show then raises OnAdOpening, and OnAdClosed on the next frame, as the user
+	/// closes a real ad after Show has returned. An ad is shown once.
 	/// </summary>
 	public class InterstitialAd
 	{
@@ -64,10 +65,22 @@ namespace GoogleMobileAds.Api
 			{
 				OnAdOpening(this, EventArgs.Empty);
 			}
-			Debug.Log("Ads stand-in: unit " + adUnitId + " shown and closed");
-			if (OnAdClosed != null)
+			Debug.Log("Ads stand-in: unit " + adUnitId + " shown, closing on the next frame");
+			new GameObject("InterstitialAd stand-in").AddComponent<Closer>().ad = this;
+		}
+
+		private class Closer : MonoBehaviour
+		{
+			public InterstitialAd ad;
+
+			private void Update()
 			{
-				OnAdClosed(this, EventArgs.Empty);
+				Destroy(gameObject);
+				Debug.Log("Ads stand-in: unit " + ad.adUnitId + " closed");
+				if (ad.OnAdClosed != null)
+				{
+					ad.OnAdClosed(ad, EventArgs.Empty);
+				}
 			}
 		}
 

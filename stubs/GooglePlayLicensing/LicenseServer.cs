@@ -8,8 +8,8 @@ public static class LicenseServer
 	public const int Licensed = 0x0100;
 	public const int NotLicensed = 0x0231;
 
-	/// <summary>Seconds before the answer arrives, so the app's start-up runs first.</summary>
-	private const float AnswerDelay = 1f;
+	/// <summary>Seconds before the answer arrives: a slow network, so the start-up and its fly-in run first.</summary>
+	private const float AnswerDelay = 10f;
 
 	public static IEnumerator Check(string packageName, Action<int> respond)
 	{

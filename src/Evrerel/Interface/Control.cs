@@ -281,10 +281,14 @@ namespace Evrerel.Interface
 			get { return screenRect; }
 		}
 
-		/// <summary>Drawn now: active, laid out with some size and not fully transparent.</summary>
+		/// <summary>Drawn now: active, not fully transparent, laid out with some size on the screen.</summary>
 		public bool Visible
 		{
-			get { return this != null && isActiveAndEnabled && WorldAlpha > 0 && screenRect.width > 0 && screenRect.height > 0; }
+			get
+			{
+				return this != null && isActiveAndEnabled && WorldAlpha > 0 && screenRect.width > 0 && screenRect.height > 0
+					&& screenRect.Overlaps(new Rect(0, 0, Screen.width, Screen.height));
+			}
 		}
 
 		public virtual void OnLayout()

@@ -3,20 +3,22 @@ using UnityEngine;
 namespace Evrerel.Interface
 {
 	/// <summary>
-	/// A control whose borders keep it inside the screen's safe area: each border is the part of
-	/// its parent's area that lies in the unsafe margin on that side.
+	/// A control whose borders keep its children out of the screen's unsafe margins: each border
+	/// is the screen's inset on that side, in points. It stretches over its parent unless anchored
+	/// otherwise.
 	/// </summary>
 	public class SafeZoneControl : Control
 	{
+		public SafeZoneControl()
+		{
+			Anchor = new anchor[] { anchor.BOTH_SIDE, anchor.BOTH_SIDE };
+		}
+
 		public override void OnLayout()
 		{
-			Control p = parent;
-			Rect area = p != null ? p.ScreenRect : new Rect(0, 0, Screen.width, Screen.height);
-			Rect safe = Screen.safeArea;
-			BorderMin.x = Mathf.Max(0, safe.xMin - area.xMin) / PixelScale;
-			BorderMin.y = Mathf.Max(0, safe.yMin - area.yMin) / PixelScale;
-			BorderMax.x = Mathf.Max(0, area.xMax - safe.xMax) / PixelScale;
-			BorderMax.y = Mathf.Max(0, area.yMax - safe.yMax) / PixelScale;
+			SafeZones.Insets insets = SafeZones.GetInterfaceSafeZoneInsets();
+			BorderMin = new Vector2(insets.left, insets.bottom) / PixelScale;
+			BorderMax = new Vector2(insets.right, insets.top) / PixelScale;
 		}
 	}
 }

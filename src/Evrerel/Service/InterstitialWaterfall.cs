@@ -136,6 +136,7 @@ namespace Evrerel.Service
             if (fails.ContainsKey(ad))
             {
                 fails[ad] = true;
+                if (OnAdFailedToLoad != null) OnAdFailedToLoad(sender, args);
             }
         }
 

@@ -224,7 +224,9 @@ namespace Evrerel.SolarWalk
 			if (!items.TryGetValue(skyObject, out var value))
 			{
 				value = new SolarWalkSearchItem(skyObject, -1, isAccessible: true, isSelectable: true);
+				value.isSearchable = true;
 				items[skyObject] = value;
+				AddToSearchableItems(value);
 			}
 			return value;
 		}
