@@ -940,6 +940,8 @@ public class SolarSystem : Control {
 	/// </summary>
 	void SelectPlanetAndMoveCamera(Planet previousPlanet, bool animated)
 	{
+		distanceSpeed = 0;
+
 		Planet mainPlanet = SelectedPlanet;
 		
 		while (!mainPlanet.IsMainPlanet)

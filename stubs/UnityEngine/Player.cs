@@ -133,6 +133,7 @@ namespace UnityEngine
 			{
 				quitSent = true;
 				Each("OnApplicationQuit");
+				PlayerPrefs.Save();
 			}
 			Input.EndFrame();
 		}

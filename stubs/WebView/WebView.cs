@@ -15,9 +15,15 @@ namespace Evrerel.Interface
 			Debug.Log("Web view stand-in: load " + url);
 		}
 
+		bool shown;
+
 		public void SetVisibility(bool visible)
 		{
-			Debug.Log("Web view stand-in: " + (visible ? "shown" : "hidden"));
+			if (visible != shown)
+			{
+				shown = visible;
+				Debug.Log("Web view stand-in: " + (visible ? "shown" : "hidden"));
+			}
 		}
 	}
 }

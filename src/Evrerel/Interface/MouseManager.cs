@@ -69,8 +69,9 @@ namespace Evrerel.Interface
 
 		/// <summary>
 		/// The control that takes a touch at a screen point: visible, MouseControl set, its laid-out
-		/// rectangle holding the point; drawn by the deepest camera, then the deepest in the
-		/// hierarchy, then the last enabled.
+		/// rectangle holding the point; drawn by the deepest camera, then, under one root, the one
+		/// drawn last (children over their parent, later siblings over earlier ones), else the
+		/// deepest in the hierarchy, then the last enabled.
 		/// </summary>
 		public static Control HitTest(Vector2 pos)
 		{
@@ -86,7 +87,8 @@ namespace Evrerel.Interface
 				int level = 0;
 				for (Transform t = c.transform.parent; t != null; t = t.parent)
 					++level;
-				if (best == null || depth > bestDepth || (depth == bestDepth && level >= bestLevel))
+				bool over = best != null && c.transform.root == best.transform.root ? DrawnOver(c.transform, best.transform) : level >= bestLevel;
+				if (best == null || depth > bestDepth || (depth == bestDepth && over))
 				{
 					best = c;
 					bestDepth = depth;
@@ -94,6 +96,27 @@ namespace Evrerel.Interface
 				}
 			}
 			return best;
+		}
+
+		/// <summary>True when a comes after b in the drawing order of their common root.</summary>
+		static bool DrawnOver(Transform a, Transform b)
+		{
+			List<int> pa = SiblingPath(a);
+			List<int> pb = SiblingPath(b);
+			for (int i = 0; i < pa.Count && i < pb.Count; ++i)
+			{
+				if (pa[i] != pb[i])
+					return pa[i] > pb[i];
+			}
+			return pa.Count > pb.Count;
+		}
+
+		static List<int> SiblingPath(Transform t)
+		{
+			List<int> path = new List<int>();
+			for (; t.parent != null; t = t.parent)
+				path.Insert(0, t.GetSiblingIndex());
+			return path;
 		}
 
 		public static void Update()

@@ -11,7 +11,7 @@ namespace Evrerel.MathLib
 	{
 		public float target;
 
-		/// <summary>Called when an animation with a duration ends.</summary>
+		/// <summary>Called when an animation ends; one of no duration ends at the next update.</summary>
 		public Action OnFinish;
 
 		float start;
@@ -42,7 +42,7 @@ namespace Evrerel.MathLib
 			this.curve = curve;
 			duration = time;
 			elapsed = 0;
-			Processing = time > 0;
+			Processing = true;
 		}
 
 		/// <summary>Stops where it is; the value stays at the current point.</summary>
