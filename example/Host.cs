@@ -20,6 +20,9 @@ namespace Example
 		/// <summary>Builds the main scene when the loader asks for it.</summary>
 		public System.Action BuildMainScene = Scenes.BuildMain;
 
+		/// <summary>Whether frames stop once the app has asked to quit; tests go on behind the licence refusal.</summary>
+		public bool StopAtQuit = true;
+
 		public bool Quit
 		{
 			get { return Player.QuitRequested; }
@@ -38,7 +41,7 @@ namespace Example
 
 		public void Frames(int count)
 		{
-			for (int i = 0; i < count && !Quit; i++)
+			for (int i = 0; i < count && !(Quit && StopAtQuit); i++)
 			{
 				Player.Frame();
 			}

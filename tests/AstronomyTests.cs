@@ -105,6 +105,7 @@ namespace Tests
         {
             try
             {
+                Player.Reset();
                 TimeMachineManager.Resume();
                 TimeMachineManager.SetDateLimits(2459000, 2460000.5);
                 TimeMachineManager.JD = 2460000;

@@ -35,20 +35,10 @@ namespace Evrerel.Astronomy
             double z = Math.Floor(ms / msPerDay);
             double msOfDay = ms - z * msPerDay;
 
-            double a = z;
-            if (z >= 2299161)
-            {
-                double alpha = Math.Floor((z - 1867216.25) / 36524.25);
-                a = z + 1 + alpha - Math.Floor(alpha / 4);
-            }
-            double b = a + 1524;
-            double c = Math.Floor((b - 122.1) / 365.25);
-            double d = Math.Floor(365.25 * c);
-            double e = Math.Floor((b - d) / 30.6001);
-
-            day = (int)(b - d - Math.Floor(30.6001 * e));
-            month = (int)(e < 14 ? e - 1 : e - 13);
-            year = (int)(month > 2 ? c - 4716 : c - 4715);
+            Date.DateStruct date = Date.JDToDate(z - 0.5, z >= 2299161);
+            year = date.year;
+            month = date.month;
+            day = date.day;
 
             hour = (int)(msOfDay / 3600000);
             minute = (int)((msOfDay - hour * 3600000.0) / 60000);
@@ -57,21 +47,8 @@ namespace Evrerel.Astronomy
 
         public static explicit operator double(AstroDate date)
         {
-            int y = date.year;
-            int m = date.month;
-            if (m <= 2)
-            {
-                y -= 1;
-                m += 12;
-            }
-            double b = 0;
-            if (date.year * 10000 + date.month * 100 + date.day >= 15821015)
-            {
-                double a = Math.Floor(y / 100.0);
-                b = 2 - a + Math.Floor(a / 4);
-            }
-            double jd = Math.Floor(365.25 * (y + 4716)) + Math.Floor(30.6001 * (m + 1)) + date.day + b - 1524.5;
-            return jd + (date.hour + (date.minute + date.second / 60) / 60) / 24;
+            return Date.DateToJD(new Date.DateStruct(date.year, date.month, date.day, date.hour, date.minute, date.second),
+                date.year * 10000 + date.month * 100 + date.day >= 15821015);
         }
 
         /// <summary>

@@ -11,25 +11,32 @@ public static class ListItemPrefab
 	[RuntimeInitializeOnLoadMethod]
 	static void Register()
 	{
-		Resources.Register("Prefabs/Interface/ListItem", () =>
+		Resources.Register("Prefabs/Interface/ListItem", () => Build("ListItem", null));
+	}
+
+	/// <summary>The row; the search row adds its details mark through addParts before the ListItem wakes.</summary>
+	public static GameObject Build(string name, System.Action<GameObject> addParts)
+	{
+		GameObject root = new GameObject(name);
+		root.layer = LayerMask.NameToLayer("Interface");
+
+		PrefabParts.Child(root, "Text").AddComponent<SpriteText>().FontSize = 17;
+		PrefabParts.Child(root, "Comment").AddComponent<SpriteText>().FontSize = 13;
+
+		GameObject line = PrefabParts.Child(root, "Separator");
+		PrefabParts.Renderer(line, "Interface/Sprite");
+		Sprite separator = line.AddComponent<Sprite>();
+		separator.Anchor = new[] { Control.anchor.BOTH_SIDE, Control.anchor.MIN_SIDE };
+		separator.DesignSize = new Vector2(0, 1);
+		separator.BorderMin.x = 16;
+		separator.colorTag = "cellBottomTextColor";
+		if (addParts != null)
 		{
-			GameObject root = new GameObject("ListItem");
-			root.layer = LayerMask.NameToLayer("Interface");
+			addParts(root);
+		}
 
-			PrefabParts.Child(root, "Text").AddComponent<SpriteText>().FontSize = 17;
-			PrefabParts.Child(root, "Comment").AddComponent<SpriteText>().FontSize = 13;
-
-			GameObject line = PrefabParts.Child(root, "Separator");
-			PrefabParts.Renderer(line, "Interface/Sprite");
-			Sprite separator = line.AddComponent<Sprite>();
-			separator.Anchor = new[] { Control.anchor.BOTH_SIDE, Control.anchor.MIN_SIDE };
-			separator.DesignSize = new Vector2(0, 1);
-			separator.BorderMin.x = 16;
-			separator.colorTag = "cellBottomTextColor";
-
-			root.AddComponent<ListItem>().DesignSize = new Vector2(0, 56);
-			Utils.SetLayerRecursively(root, root.layer);
-			return root;
-		});
+		root.AddComponent<ListItem>().DesignSize = new Vector2(0, 56);
+		Utils.SetLayerRecursively(root, root.layer);
+		return root;
 	}
 }
