@@ -146,15 +146,20 @@ namespace UnityEngine
 		public void Stop() { States.ForEach(Stop); }
 		public void Stop(string name) { AnimationState s = this[name]; if (s) Stop(s); }
 
+		AnimationState[] Playing()
+		{
+			return States.Where(x => x.enabled).OrderBy(x => x.layer).ToArray();
+		}
+
 		public void Sample()
 		{
-			foreach (AnimationState s in States.Where(x => x.enabled).OrderBy(x => x.layer).ToArray())
+			foreach (AnimationState s in Playing())
 				Apply(s, s.time);
 		}
 
 		internal void Advance(float dt)
 		{
-			foreach (AnimationState s in States.Where(x => x.enabled).OrderBy(x => x.layer).ToArray())
+			foreach (AnimationState s in Playing())
 			{
 				if (!s.enabled)
 					continue;
@@ -216,10 +221,11 @@ namespace UnityEngine
 				return null;
 			if (parts.Length == 1)
 				return v => SetValue(m, target, v);
+			MemberInfo sub = null;
 			return v =>
 			{
 				object box = GetValue(m, target);
-				MemberInfo sub = Member(box.GetType(), parts[1]);
+				sub = sub ?? Member(box.GetType(), parts[1]);
 				if (sub != null)
 					SetValue(sub, box, v);
 				SetValue(m, target, box);

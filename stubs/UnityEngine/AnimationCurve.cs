@@ -78,12 +78,6 @@ namespace UnityEngine
 			return i;
 		}
 
-		public int MoveKey(int index, Keyframe key)
-		{
-			_keys.RemoveAt(index);
-			return AddKey(key);
-		}
-
 		// Cubic Hermite between neighbouring keys using their tangents; held flat outside the keys.
 		public float Evaluate(float time)
 		{
@@ -119,16 +113,6 @@ namespace UnityEngine
 				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * k1.inTangent * dt;
 		}
 
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd)
-			{
-				return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			}
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			if (timeStart == timeEnd)
@@ -136,11 +120,6 @@ namespace UnityEngine
 				return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			}
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return Linear(timeStart, value, timeEnd, value);
 		}
 	}
 }

@@ -79,12 +79,6 @@ namespace UnityEngine
 		public int width, height, refreshRate;
 	}
 
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
-
 	public static class Screen
 	{
 		static int w = 1280, h = 720;
@@ -95,7 +89,6 @@ namespace UnityEngine
 		public static float dpi { get { return 160f; } }
 		public static Rect safeArea { get { return new Rect(0f, 0f, w, h); } }
 		public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
@@ -142,8 +135,6 @@ namespace UnityEngine
 		public bool active { get; private set; }
 		public int renderingWidth { get { return isMain ? Screen.width : width; } }
 		public int renderingHeight { get { return isMain ? Screen.height : height; } }
-		public int systemWidth { get { return renderingWidth; } }
-		public int systemHeight { get { return renderingHeight; } }
 		public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
 		public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
 
@@ -172,8 +163,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static bool supportsVertexPrograms { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
-		public static string graphicsDeviceName { get { return "Stand-in renderer"; } }
 		public static string deviceModel { get { return "Stand-in device"; } }
 		public static string operatingSystem { get { return "Android OS"; } }
 		public static int systemMemorySize { get { return 2048; } }
@@ -189,7 +178,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 		public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] ?? "" : ""; }
 	}
 
 	public class AndroidJavaObject : IDisposable

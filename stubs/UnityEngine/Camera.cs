@@ -30,7 +30,6 @@ namespace UnityEngine
 		[field: SerializeField] public DepthTextureMode depthTextureMode { get; set; }
 
 		static IEnumerable<Camera> Enabled() { return Player.behaviours.OfType<Camera>().Where(c => c && c.isActiveAndEnabled); }
-		public static Camera main { get { return Enabled().FirstOrDefault(c => c.tag == "MainCamera") ?? Enabled().FirstOrDefault(c => c.name == "MainCamera"); } }
 		public static Camera[] allCameras { get { return Enabled().ToArray(); } }
 
 		public Rect pixelRect
@@ -78,7 +77,6 @@ namespace UnityEngine
 			set { customView = value; }
 		}
 		public void ResetWorldToCameraMatrix() { customView = null; }
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		Vector3 ToView(Vector3 p)
 		{

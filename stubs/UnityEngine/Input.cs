@@ -39,10 +39,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; private set; }
 		public static Vector2 mouseScrollDelta { get { return scroll; } }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static string inputString { get { return typed; } }
 
 		// --- host API ---
@@ -63,11 +60,8 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return current[index]; }
 		public static bool GetMouseButton(int button) { return buttons[button]; }
 		public static bool GetMouseButtonDown(int button) { return buttons[button] && !lastButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return !buttons[button] && lastButtons[button]; }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
-		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scroll.y : 0f; }
 
 		// After a frame: edges are taken, the wheel and typed text cleared, ended touches dropped and the others
 		// left stationary until the host moves them.

@@ -59,37 +59,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
 		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			for (int i = 0; i < 4; i++)
-			{
-				this[i, index] = column[i];
-			}
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			for (int i = 0; i < 4; i++)
-			{
-				this[index, i] = row[i];
-			}
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 m = new Matrix4x4();
-				for (int i = 0; i < 16; i++)
-				{
-					m[i / 4, i % 4] = this[i % 4, i / 4];
-				}
-				return m;
-			}
-		}
 
 		// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero, as in the engine.
 		public Matrix4x4 inverse
@@ -152,30 +122,6 @@ namespace UnityEngine
 				}
 				return m;
 			}
-		}
-
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = v.x;
-			m.m13 = v.y;
-			m.m23 = v.z;
-			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = v.x;
-			m.m11 = v.y;
-			m.m22 = v.z;
-			m.m33 = 1f;
-			return m;
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			return TRS(Vector3.zero, q, Vector3.one);
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)

@@ -40,10 +40,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float deltaTime { get { return step * timeScale; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float unscaledDeltaTime { get { return step; } }
 		public static float time { get { return (float)now; } }
-		public static float unscaledTime { get { return (float)unscaledNow; } }
 		public static float realtimeSinceStartup { get { return (float)unscaledNow; } }
 	}
 
@@ -273,15 +270,6 @@ namespace UnityEngine
 			coroutines.Add(c);
 			Step(c);
 			return c;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines)
-			{
-				if (c.owner == owner && (routine == null || c.stack.Contains(routine)))
-					c.done = true;
-			}
 		}
 
 		static void Step(Coroutine c)

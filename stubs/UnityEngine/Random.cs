@@ -23,28 +23,6 @@ namespace UnityEngine
 			return maxExclusive > minInclusive ? _random.Next(minInclusive, maxExclusive) : minInclusive;
 		}
 
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f);
-				float angle = Range(0f, Mathf.PI * 2f);
-				float r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, Mathf.PI * 2f);
-				return new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * Mathf.Sqrt(value);
-			}
-		}
-
 		public static Quaternion rotation
 		{
 			get

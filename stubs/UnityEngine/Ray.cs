@@ -54,11 +54,6 @@ namespace UnityEngine
 			distance = d;
 		}
 
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(normal, point) + distance;
-		}
-
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, normal);

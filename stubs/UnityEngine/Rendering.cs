@@ -38,7 +38,6 @@ namespace UnityEngine
 
 		public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
 		public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public static bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 		public static void SetGlobalFloat(string name, float value) { globals[name] = value; }
 		public static void SetGlobalTexture(string name, Texture value) { globals[name] = value; }
 	}
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { values[name] = value; }
 		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetFloat(string name, float value) { values[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetVector(string name, Vector4 value) { values[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTexture(string name, Texture value) { values[name] = value; }
@@ -155,7 +153,6 @@ namespace UnityEngine
 		public RenderTextureFormat format { get; set; }
 		public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
 		public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
-		bool created;
 
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -169,9 +166,8 @@ namespace UnityEngine
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format); }
 		public static void ReleaseTemporary(RenderTexture temp) { }
-		public bool Create() { return created = true; }
-		public bool IsCreated() { return created; }
-		public void Release() { created = false; }
+		public bool Create() { return true; }
+		public void Release() { }
 		public void DiscardContents() { }
 		public void DiscardContents(bool discardColor, bool discardDepth) { }
 		public void MarkRestoreExpected() { }
@@ -284,25 +280,30 @@ namespace UnityEngine
 		// Unity's rule: reading material(s) gives copies that belong to this renderer, made once.
 		public Material material
 		{
-			get { return materials.FirstOrDefault(); }
+			get { Own(); return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set
 			{
 				sharedMaterial = value;
 				owned[0] = true;
 			}
 		}
+		void Own()
+		{
+			if (owned.Length != m_Materials.Length)
+				owned = new bool[m_Materials.Length];
+			for (int i = 0; i < m_Materials.Length; i++)
+			{
+				if (!owned[i] && m_Materials[i] != null)
+					m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
+				owned[i] = true;
+			}
+		}
+
 		public Material[] materials
 		{
 			get
 			{
-				if (owned.Length != m_Materials.Length)
-					owned = new bool[m_Materials.Length];
-				for (int i = 0; i < m_Materials.Length; i++)
-				{
-					if (!owned[i] && m_Materials[i] != null)
-						m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
-					owned[i] = true;
-				}
+				Own();
 				return (Material[])m_Materials.Clone();
 			}
 			set
