@@ -46,7 +46,7 @@ public static class TimeManagerBuilder
 		{
 			float width = field == "year" ? 52 : 32;
 			CheckBox box = Add<CheckBox>(switcher.transform, field, Control.anchor.MIN_SIDE, x, width);
-			Child(box.transform, "text").AddComponent<SpriteText>();
+			UIBuild.Add<SpriteText>(box.transform, "text");
 			x += width;
 		}
 		Add<SpriteText>(switcher.transform, "am", Control.anchor.MIN_SIDE, x, 0);
@@ -69,7 +69,7 @@ public static class TimeManagerBuilder
 	/// <summary>A control of the given width and the picker's height, placed along x.</summary>
 	static T Add<T>(Transform parent, string name, Control.anchor anchorX, float x, float width) where T : Control
 	{
-		T c = Child(parent, name).AddComponent<T>();
+		T c = UIBuild.Add<T>(parent, name);
 		c.Anchor = new[] { anchorX, Control.anchor.CENTER };
 		c.BorderMin.x = x;
 		c.DesignSize = new Vector2(width, Height);

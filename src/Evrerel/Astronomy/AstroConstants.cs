@@ -64,57 +64,16 @@ namespace Evrerel.Astronomy
                 * QuaternionD.AngleAxis(-32.93192 * d, zAxis);
             QuaternionD toEcliptic = QuaternionD.AngleAxis(-Obliquity * d, Vector3D.right) * toEquatorial;
 
-            // Column k is galaxy-frame axis k in scene axes: galaxy (x, y, z) is galactic
-            // (X, Z, Y); the scene is ecliptic (-X, Z, -Y).
-            double[,] m = new double[3, 3];
-            Vector3D[] galactic = { new Vector3D(1, 0, 0), new Vector3D(0, 0, 1), new Vector3D(0, 1, 0) };
-            for (int k = 0; k < 3; k++)
-            {
-                Vector3D e = toEcliptic * galactic[k];
-                m[0, k] = -e.x;
-                m[1, k] = e.z;
-                m[2, k] = -e.y;
-            }
-            return FromMatrix(m);
+            // Galaxy axis k in scene axes: galaxy (x, y, z) is galactic (X, Z, Y); the scene is
+            // ecliptic (-X, Z, -Y). The y and z axes fix the rotation.
+            Vector3 up = Scene(toEcliptic * new Vector3D(0, 0, 1));
+            Vector3 forward = Scene(toEcliptic * new Vector3D(0, 1, 0));
+            return Quaternion.LookRotation(forward, up);
         }
 
-        static Quaternion FromMatrix(double[,] m)
+        static Vector3 Scene(Vector3D e)
         {
-            double x, y, z, w;
-            double trace = m[0, 0] + m[1, 1] + m[2, 2];
-            if (trace > 0)
-            {
-                double s = Math.Sqrt(trace + 1) * 2;
-                w = s / 4;
-                x = (m[2, 1] - m[1, 2]) / s;
-                y = (m[0, 2] - m[2, 0]) / s;
-                z = (m[1, 0] - m[0, 1]) / s;
-            }
-            else if (m[0, 0] > m[1, 1] && m[0, 0] > m[2, 2])
-            {
-                double s = Math.Sqrt(1 + m[0, 0] - m[1, 1] - m[2, 2]) * 2;
-                w = (m[2, 1] - m[1, 2]) / s;
-                x = s / 4;
-                y = (m[0, 1] + m[1, 0]) / s;
-                z = (m[0, 2] + m[2, 0]) / s;
-            }
-            else if (m[1, 1] > m[2, 2])
-            {
-                double s = Math.Sqrt(1 + m[1, 1] - m[0, 0] - m[2, 2]) * 2;
-                w = (m[0, 2] - m[2, 0]) / s;
-                x = (m[0, 1] + m[1, 0]) / s;
-                y = s / 4;
-                z = (m[1, 2] + m[2, 1]) / s;
-            }
-            else
-            {
-                double s = Math.Sqrt(1 + m[2, 2] - m[0, 0] - m[1, 1]) * 2;
-                w = (m[1, 0] - m[0, 1]) / s;
-                x = (m[0, 2] + m[2, 0]) / s;
-                y = (m[1, 2] + m[2, 1]) / s;
-                z = s / 4;
-            }
-            return new Quaternion((float)x, (float)y, (float)z, (float)w);
+            return new Vector3((float)-e.x, (float)e.z, (float)-e.y);
         }
     }
 }

@@ -46,11 +46,6 @@ namespace Evrerel.MathLib
             }
         }
 
-        public static double Dot(Vector3D a, Vector3D b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z;
-        }
-
         public static Vector3D Cross(Vector3D a, Vector3D b)
         {
             return new Vector3D(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);

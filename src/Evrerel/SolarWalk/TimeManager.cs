@@ -39,10 +39,7 @@ namespace Evrerel.SolarWalk
 			{
 				if (now == value)
 					return;
-				if (value)
-					TimeMachineManager.Now = true;
-				else
-					TimeMachineManager.JD = States.LoadJD();
+				GoTo(value);
 				SetNow(value);
 			}
 		}
@@ -56,7 +53,13 @@ namespace Evrerel.SolarWalk
 			// Time starts where the saved flag says, but Now stays true until SolarWalkUI applies
 			// the flag after SolarSystem's start has gone to the present; a save before then
 			// keeps the saved date.
-			if (States.isNow)
+			GoTo(States.isNow);
+		}
+
+		/// <summary>Time goes to the present, or back to the saved date.</summary>
+		static void GoTo(bool present)
+		{
+			if (present)
 				TimeMachineManager.Now = true;
 			else
 				TimeMachineManager.JD = States.LoadJD();

@@ -91,16 +91,11 @@ namespace Evrerel.Astronomy.Planets.Celestia
             return _orbit != null ? _orbit.SemiMajorAxis(jd) / AstroConstants.EarthRadius : 1;
         }
 
+        /// <summary>Nothing sets a cache; the getter gives null and the setter discards its value.</summary>
         public OrbitCache Cache
         {
-            get { return _orbit != null ? _orbit.Cache : null; }
-            set
-            {
-                if (_orbit != null)
-                {
-                    _orbit.Cache = value;
-                }
-            }
+            get { return null; }
+            set { }
         }
 
         public double Curvature

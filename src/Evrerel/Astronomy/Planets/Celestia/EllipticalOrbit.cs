@@ -15,11 +15,9 @@ namespace Evrerel.Astronomy.Planets.Celestia
         readonly double _pericenterDistance, _eccentricity, _inclination, _ascendingNode, _argOfPericenter,
                         _meanAnomaly, _period, _epoch;
 
-        public OrbitCache Cache;
-
         /// <summary>
         /// Angles in degrees, pericentre distance in km, period in days, epoch as a Julian date.
-        /// cached keeps the last computed position in an OrbitCache.
+        /// Every caller passes cached false; no position is kept.
         /// </summary>
         public EllipticalOrbit(double pericenterDistance, double eccentricity, double inclination, double ascendingNode,
                                double argOfPericenter, double meanAnomaly, double period, double epoch, bool cached)
@@ -32,10 +30,6 @@ namespace Evrerel.Astronomy.Planets.Celestia
             _meanAnomaly = meanAnomaly * Deg;
             _period = period;
             _epoch = epoch;
-            if (cached)
-            {
-                Cache = new OrbitCache();
-            }
         }
 
         public virtual double Period
@@ -67,12 +61,6 @@ namespace Evrerel.Astronomy.Planets.Celestia
 
         public Vector3D PositionAt(double jd)
         {
-            Vector3D result;
-            if (Cache != null && Cache.TryGet(jd, out result))
-            {
-                return result;
-            }
-
             double a, e, i, node, w, M;
             GetElements(jd, out a, out e, out i, out node, out w, out M);
 
@@ -90,12 +78,7 @@ namespace Evrerel.Astronomy.Planets.Celestia
             double Y = xp * sn + yp * ci * cn;
             double Z = yp * si;
 
-            result = new Vector3D(X, Z, -Y);
-            if (Cache != null)
-            {
-                Cache.Put(jd, result);
-            }
-            return result;
+            return new Vector3D(X, Z, -Y);
         }
 
         /// <summary>
