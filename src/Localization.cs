@@ -79,14 +79,14 @@ public static class Localization
 
 	private static Dictionary<string, string> Table(string language, string table)
 	{
-		string path = Path.Combine(Application.streamingAssetsPath, "Localization", language, table + ".txt");
+		string key = language + "/" + table;
 		Dictionary<string, string> entries;
-		if (tables.TryGetValue(path, out entries))
+		if (tables.TryGetValue(key, out entries))
 		{
 			return entries;
 		}
 		entries = new Dictionary<string, string>();
-		string text = Utils.LoadTextFromStreamingAssets(path);
+		string text = Utils.LoadTextFromStreamingAssets(Path.Combine(Application.streamingAssetsPath, "Localization", language, table + ".txt"));
 		if (text != null)
 		{
 			foreach (string line in text.Split('\n'))
@@ -98,7 +98,7 @@ public static class Localization
 				}
 			}
 		}
-		tables[path] = entries;
+		tables[key] = entries;
 		return entries;
 	}
 }

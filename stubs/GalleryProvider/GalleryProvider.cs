@@ -11,13 +11,12 @@ namespace Evrerel.Service.Gallery
 	/// </summary>
 	public class GalleryProvider
 	{
-		private static GalleryProvider instance;
 		private Dictionary<string, string> tags;
 		private readonly Dictionary<string, List<string>> folders = new Dictionary<string, List<string>>();
 
 		public static GalleryProvider Instance
 		{
-			get { return instance ?? (instance = new GalleryProvider()); }
+			get { return Singleton<GalleryProvider>.Instance; }
 		}
 
 		public void RequestGalleryTags(Action<Dictionary<string, string>> done)

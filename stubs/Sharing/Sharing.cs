@@ -8,11 +8,10 @@ using UnityEngine;
 
 public class Sharing
 {
-	private static Sharing instance;
 
 	public static Sharing Instance
 	{
-		get { return instance ?? (instance = new Sharing()); }
+		get { return Singleton<Sharing>.Instance; }
 	}
 
 	/// <summary>The cameras whose pictures make the screenshot, back to front.</summary>

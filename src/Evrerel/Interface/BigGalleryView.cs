@@ -106,9 +106,8 @@ namespace Evrerel.Interface
 				float scale = Mathf.Max(size.x / _image.uv_width, size.y / _image.uv_height);
 				full = new Vector2(_image.uv_width, _image.uv_height) * scale;
 			}
-			float t = _progress * _progress * (3 - 2 * _progress);
+			float t = MathLib.AnimatedFloat.Smooth(_progress);
 			Vector2 centre = _thumbPos * (1 - t);
-			_image.Anchor = new anchor[] { anchor.CENTER, anchor.CENTER };
 			_image.DesignSize = _thumbSize * (1 - t) + full * t;
 			_image.BorderMin = centre * 2;
 			_image.BorderMax = Vector2.zero;

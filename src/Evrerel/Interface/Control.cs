@@ -227,15 +227,16 @@ namespace Evrerel.Interface
 			}
 
 			Vector2 pixelSize = s * PixelScale;
-			Vector2 pixelCenter = areaRect.center + c * PixelScale;
-			screenRect = new Rect(pixelCenter - pixelSize / 2, pixelSize);
-
 			Camera cam = within != null ? RenderingCamera() : null;
 			if (cam != null)
 			{
 				Vector3 a = cam.WorldToScreenPoint(transform.position - new Vector3(pixelSize.x, pixelSize.y, 0) / 2);
 				Vector3 b = cam.WorldToScreenPoint(transform.position + new Vector3(pixelSize.x, pixelSize.y, 0) / 2);
 				screenRect = new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+			}
+			else
+			{
+				screenRect = new Rect(areaRect.center + c * PixelScale - pixelSize / 2, pixelSize);
 			}
 		}
 

@@ -84,14 +84,15 @@ namespace Evrerel.Interface
 		{
 			base.OnLayout();
 			bool withComment = _comment != null && _comment.gameObject.activeSelf;
-			_text.Anchor = new anchor[] { anchor.MIN_SIDE, withComment ? anchor.MAX_SIDE : anchor.CENTER };
+			_text.Anchor[0] = anchor.MIN_SIDE;
+			_text.Anchor[1] = withComment ? anchor.MAX_SIDE : anchor.CENTER;
 			_text.BorderMin.x = Margin;
 			_text.BorderMax.y = 0;
 			if (withComment)
 			{
 				float gap = Mathf.Max(0, (size.y - _text.DesignSize.y - _comment.DesignSize.y) / 2);
 				_text.BorderMax.y = gap;
-				_comment.Anchor = new anchor[] { anchor.MIN_SIDE, anchor.MIN_SIDE };
+				_comment.Anchor[0] = _comment.Anchor[1] = anchor.MIN_SIDE;
 				_comment.BorderMin.x = Margin;
 				_comment.BorderMin.y = gap;
 			}

@@ -167,9 +167,11 @@ namespace Evrerel.Interface
 			}
 		}
 
+		static readonly List<Touch> down = new List<Touch>();
+
 		static void UpdateTouches()
 		{
-			List<Touch> down = new List<Touch>();
+			down.Clear();
 			Vector2 releasePos = lastPos;
 			for (int i = 0; i < Input.touchCount; ++i)
 			{
@@ -282,8 +284,7 @@ namespace Evrerel.Interface
 				if (dt > 0 && delta.magnitude / dt > SlideSpeed * Control.ScreenPixelScale)
 					c.OnSlide(pos, delta, dt);
 			}
-			if (c != null)
-				c.OnEnd();
+			c.OnEnd();
 		}
 	}
 }

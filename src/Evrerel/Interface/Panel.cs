@@ -81,7 +81,7 @@ namespace Evrerel.Interface
 			gameObject.SetActive(true);
 			WillOpen();
 			_state = State.Opening;
-			UpdateAppearanceProgress(Smooth(_progress));
+			UpdateAppearanceProgress(MathLib.AnimatedFloat.Smooth(_progress));
 		}
 
 		/// <summary>Starts the closing; the panel goes inactive when it ends.</summary>
@@ -103,7 +103,7 @@ namespace Evrerel.Interface
 			}
 			bool opening = _state == State.Opening;
 			_progress = Mathf.Clamp01(_progress + (opening ? 1 : -1) * Time.deltaTime / AnimationTime);
-			UpdateAppearanceProgress(Smooth(_progress));
+			UpdateAppearanceProgress(MathLib.AnimatedFloat.Smooth(_progress));
 			if (opening && _progress >= 1)
 			{
 				_state = State.Opened;
@@ -123,11 +123,6 @@ namespace Evrerel.Interface
 					Manager.PanelDidClose(this);
 				}
 			}
-		}
-
-		static float Smooth(float t)
-		{
-			return t * t * (3 - 2 * t);
 		}
 
 		public virtual void UpdateAppearanceProgress(float animationState)

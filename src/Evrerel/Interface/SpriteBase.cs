@@ -53,11 +53,12 @@ namespace Evrerel.Interface
 
 		public void UpdateColors()
 		{
-			if (meshFilter == null || meshFilter.mesh == null || meshFilter.mesh.vertices == null)
+			if (meshFilter == null || meshFilter.mesh == null)
 				return;
 			Color[] colors = new Color[meshFilter.mesh.vertices.Length];
+			Color color = DrawColor;
 			for (int i = 0; i < colors.Length; ++i)
-				colors[i] = DrawColor;
+				colors[i] = color;
 			meshFilter.mesh.colors = colors;
 		}
 	}

@@ -36,6 +36,8 @@ namespace Evrerel.Interface
 			get { return text; }
 			set
 			{
+				if (text == (value ?? string.Empty))
+					return;
 				text = value ?? string.Empty;
 				Measure();
 			}

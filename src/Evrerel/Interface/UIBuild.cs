@@ -19,16 +19,7 @@ namespace Evrerel.Interface
 		{
 			child.parent = parent;
 			child.position = parent.position;
-			SetLayer(child, parent.gameObject.layer);
-		}
-
-		static void SetLayer(Transform t, int layer)
-		{
-			t.gameObject.layer = layer;
-			foreach (Transform child in t)
-			{
-				SetLayer(child, layer);
-			}
+			Utils.SetLayerRecursively(child.gameObject, parent.gameObject.layer);
 		}
 	}
 }

@@ -29,9 +29,15 @@ namespace Evrerel.MathLib
 					return target;
 				float t = elapsed / duration;
 				if (curve == Curve.NonLinear)
-					t = t * t * (3 - 2 * t);
+					t = Smooth(t);
 				return start + (target - start) * t;
 			}
+		}
+
+		/// <summary>The smooth step 3t² - 2t³ from 0 to 1.</summary>
+		public static float Smooth(float t)
+		{
+			return t * t * (3 - 2 * t);
 		}
 
 		/// <summary>Animates from `from` to `to` in `time` seconds; jumps there when time is 0.</summary>

@@ -80,7 +80,7 @@ namespace Evrerel.Interface.Menu
 			page.Item = item;
 			if (item != _root || _controller.UseDefaultRootTitleBar)
 			{
-				page.Bar = ((GameObject)Instantiate(Resources.Load("Prefabs/Interface/TitleBar"))).GetComponent<NavigationBar>();
+				page.Bar = Utils.CreateComponent<NavigationBar>("Prefabs/Interface/TitleBar");
 			}
 			MenuList list = UIBuild.Add<MenuList>(transform, "Page " + (item.Id ?? item.Title));
 			list.View = this;
@@ -168,7 +168,7 @@ namespace Evrerel.Interface.Menu
 		public Control CreateRow(MenuItem page, int index)
 		{
 			MenuItem item = page.Items[index];
-			ListItem row = ((GameObject)Instantiate(Resources.Load("Prefabs/Interface/ListItem"))).GetComponent<ListItem>();
+			ListItem row = Utils.CreateComponent<ListItem>("Prefabs/Interface/ListItem");
 			row.name = Key(item);
 			row.TextColorTag = item.Header ? "cellBottomTextColor" : "cellTextColor";
 			row.CommentColorTag = "cellBottomTextColor";
