@@ -47,9 +47,14 @@ namespace Example
 			}
 		}
 
+		private static int FramesOf(float seconds)
+		{
+			return Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
+		}
+
 		public void Wait(float seconds)
 		{
-			Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)));
+			Frames(FramesOf(seconds));
 		}
 
 		/// <summary>Runs one command line; returns false for an unknown command.</summary>
@@ -127,7 +132,7 @@ namespace Example
 		/// <summary>Fingers from their start to their end positions over the time, then lifted.</summary>
 		private void Touches(Vector2[] from, Vector2[] to, float seconds)
 		{
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
+			int frames = FramesOf(seconds);
 			Vector2[] last = (Vector2[])from.Clone();
 			for (int f = 0; f <= frames + 1; f++)
 			{
@@ -160,7 +165,7 @@ namespace Example
 			int button = how == "right" ? 1 : 0;
 			KeyCode modifier = how == "alt" ? KeyCode.LeftAlt : how == "ctrl" ? KeyCode.LeftControl : KeyCode.None;
 			Input.SetKey(modifier, true);
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
+			int frames = FramesOf(seconds);
 			for (int f = 0; f <= frames; f++)
 			{
 				Input.SetMousePosition(Vector2.Lerp(from, to, f / (float)frames));

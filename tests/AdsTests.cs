@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Evrerel.Service;
@@ -16,7 +15,7 @@ namespace Tests
 	/// </summary>
 	public class AdsTests : IDisposable
 	{
-		readonly List<string> log = new List<string>();
+		readonly LogLines log;
 
 		public AdsTests()
 		{
@@ -24,20 +23,14 @@ namespace Tests
 			Debug.unityLogger.logEnabled = false;
 			Player.SetPaths(Directory.CreateTempSubdirectory().FullName);
 			UnityEngine.Random.InitState(7);
-			Application.logMessageReceived += Collect;
+			log = new LogLines();
 		}
 
 		public void Dispose()
 		{
-			Application.logMessageReceived -= Collect;
+			log.Dispose();
 			InterstitialAd.TestFill = false;
-			RemoteConfigServer.SetValue("ads_config_json", null);
-			RemoteConfig.Instance.Init();
-		}
-
-		void Collect(string text, string stackTrace, LogType type)
-		{
-			log.Add(text);
+			Rules(null);
 		}
 
 		int Count(string line)
@@ -49,14 +42,6 @@ namespace Tests
 		{
 			RemoteConfigServer.SetValue("ads_config_json", json);
 			RemoteConfig.Instance.Init();
-		}
-
-		static void Seconds(float seconds)
-		{
-			for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++)
-			{
-				Player.Frame();
-			}
 		}
 
 		[Fact]
@@ -74,7 +59,7 @@ namespace Tests
 			ads.TryToShowInterstitial("Interstitial");
 			Assert.Equal(1, Count("Ads analytics stand-in: event Ad / Delay / Interstitial"));
 
-			Seconds(1.1f);
+			Fingers.Wait(1.1f);
 			InterstitialAd.TestFill = true;
 			ads.TryToShowInterstitial("Interstitial");
 			Assert.Equal(1, Count("Ads analytics stand-in: event Ad / NotLoaded / Interstitial"));
@@ -108,11 +93,11 @@ namespace Tests
 			Assert.True(center.ShouldDelayAd("Percent"));
 			Assert.False(center.ShouldDelayAd("Unknown"));
 
-			Seconds(2.1f);
+			Fingers.Wait(2.1f);
 			Assert.False(center.ShouldDelayAd("Seconds"));
 			Assert.True(center.ShouldDelayAd("Percent"));
 
-			Seconds(3f);
+			Fingers.Wait(3f);
 			Assert.False(center.ShouldDelayAd("Percent"));
 			center.Destroy();
 		}

@@ -27,9 +27,7 @@ namespace Tests
 
 		static CameraManager StartMain()
 		{
-			Example.Host host = new Example.Host(TextWriter.Null);
-			host.Start();
-			host.Wait(7);
+			Fingers.StartMain(7);
 			return SolarSystem.Instance.SolarCameraManager;
 		}
 

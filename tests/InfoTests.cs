@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Evrerel.Interface;
@@ -12,61 +11,32 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The info panel, opened from the caption's info button on the selected body (the Earth at start).</summary>
-	public class InfoTests
+	public class InfoTests : IDisposable
 	{
-		readonly List<string> logs = new List<string>();
+		LogLines logs;
 
 		void Start()
 		{
-			Player.Reset();
-			Debug.unityLogger.logEnabled = false;
-			PlayerPrefs.DeleteAll();
-			Localization.activeLanguage = "en";
-			typeof(InfoProvider).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Application.logMessageReceived += (text, stack, type) => logs.Add(type + " " + text);
-			var host = new Example.Host(TextWriter.Null);
-			host.Start();
-			host.Wait(7);
-		}
-
-		static void Run(float seconds)
-		{
-			for (int i = 0; i < Mathf.RoundToInt(seconds * 60); i++)
-				Player.Frame();
-		}
-
-		static void Drag(Vector2 from, Vector2 to, float seconds)
-		{
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds * 60));
-			for (int f = 0; f <= frames + 1; f++)
+			Fingers.StartMain(7, () =>
 			{
-				Vector2 position = Vector2.Lerp(from, to, Mathf.Min(f, frames) / (float)frames);
-				TouchPhase phase = f == 0 ? TouchPhase.Began : f > frames ? TouchPhase.Ended : TouchPhase.Moved;
-				Input.SetTouches(new[] { new Touch { fingerId = 0, position = position, phase = phase, tapCount = 1 } });
-				Player.Frame();
-			}
-			Input.SetTouches();
+				PlayerPrefs.DeleteAll();
+				Localization.activeLanguage = "en";
+				typeof(InfoProvider).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				logs = new LogLines((text, type) => type + " " + text);
+			});
 		}
 
-		static Control Shown(string name)
+		public void Dispose()
 		{
-			return MouseManager.Controls.FirstOrDefault(c => c.name == name && c.Visible);
+			logs?.Dispose();
 		}
 
 		static void Tap(string name, float wait = 1)
 		{
-			Control c = Shown(name);
+			Control c = Fingers.Shown(name);
 			Assert.True(c != null, name + " is not on the screen");
-			Drag(c.ScreenRect.center, c.ScreenRect.center, 1 / 60f);
-			Run(wait);
-		}
-
-		static void Key(KeyCode key)
-		{
-			Input.SetKey(key, true);
-			Player.Frame();
-			Input.SetKey(key, false);
-			Run(1);
+			Fingers.Tap(c);
+			Fingers.Wait(wait);
 		}
 
 		static string[] Texts()
@@ -101,12 +71,12 @@ namespace Tests
 			Start();
 			double jd = TimeMachineManager.JD;
 			OpenInfo();
-			Run(1);
+			Fingers.Wait(1);
 			Assert.Equal(jd, TimeMachineManager.JD, 6);
 			Assert.Contains("Earth", Texts());
 			string[] menu = { "MenuObject", "MenuGenInfo", "MenuFigures", "MenuInterior", "MenuGallery", "MenuWiki" };
-			Assert.Equal(menu, menu.Where(m => Shown(m) != null).OrderByDescending(m => Shown(m).ScreenRect.y));
-			Assert.Null(Shown("RateView"));
+			Assert.Equal(menu, menu.Where(m => Fingers.Shown(m) != null).OrderByDescending(m => Fingers.Shown(m).ScreenRect.y));
+			Assert.Null(Fingers.Shown("RateView"));
 
 			// A tap on the facts bar shows another of the body's facts.
 			string[] earthFacts = { Facts("Earth", 1), Facts("Earth", 2), Facts("Earth", 3) };
@@ -115,7 +85,7 @@ namespace Tests
 			for (int i = 0; i < 12; i++)
 			{
 				Tap("FactView", 0.1f);
-				seen.Add(Shown("FactView").GetChild<SpriteText>("SafeZone/text").Text);
+				seen.Add(Fingers.Shown("FactView").GetChild<SpriteText>("SafeZone/text").Text);
 			}
 			Assert.Subset(new HashSet<string>(earthFacts), seen);
 			Assert.True(seen.Count > 1);
@@ -131,14 +101,14 @@ namespace Tests
 			rate.CountSession();
 			rate.CountSession();
 			OpenInfo();
-			Assert.NotNull(Shown("RateView"));
-			Assert.Null(Shown("FactView"));
+			Assert.NotNull(Fingers.Shown("RateView"));
+			Assert.Null(Fingers.Shown("FactView"));
 			Tap("star4");
 			Tap("submit");
 			Assert.True(rate.Rated);
 			Assert.Contains(logs, l => l.Contains("Rate result: 4"));
-			Assert.Null(Shown("RateView"));
-			Assert.NotNull(Shown("FactView"));
+			Assert.Null(Fingers.Shown("RateView"));
+			Assert.NotNull(Fingers.Shown("FactView"));
 			NoExceptions();
 		}
 
@@ -176,8 +146,8 @@ namespace Tests
 			OpenInfo();
 			Planet earth = SolarSystem.CurrentPlanet;
 			Quaternion before = earth.SurfaceTransform.rotation;
-			Drag(new Vector2(640, 360), new Vector2(800, 380), 0.5f);
-			Run(0.5f);
+			Fingers.Drag(new Vector2(640, 360), new Vector2(800, 380), 0.5f);
+			Fingers.Wait(0.5f);
 			Assert.True(Quaternion.Angle(before, earth.SurfaceTransform.rotation) > 5);
 
 			Tap("MenuInterior", 5);
@@ -190,7 +160,7 @@ namespace Tests
 
 			Tap("MenuObject", 0.5f);
 			Assert.True(cut.GetComponent<Animation>()["Default Take"].speed < 0);
-			Run(2);
+			Fingers.Wait(2);
 			Assert.False(cut);
 			NoExceptions();
 		}
@@ -201,7 +171,7 @@ namespace Tests
 			Start();
 			OpenInfo();
 			Tap("MenuGallery");
-			Assert.NotNull(Shown("Picture 1"));
+			Assert.NotNull(Fingers.Shown("Picture 1"));
 			Tap("Picture 2");
 			Assert.Contains("2 / 2", Texts());
 			Tap("BigGallery");
@@ -209,13 +179,14 @@ namespace Tests
 
 			Tap("Picture 1");
 			Assert.Contains("1 / 2", Texts());
-			Key(KeyCode.Escape);
+			Fingers.Key(KeyCode.Escape);
+			Fingers.Wait(1);
 			Assert.DoesNotContain("1 / 2", Texts());
 			Assert.True(View.gameObject.activeSelf);
-			Key(KeyCode.Escape);
-			Run(2);
+			Fingers.Key(KeyCode.Escape);
+			Fingers.Wait(3);
 			Assert.False(View.gameObject.activeSelf);
-			Assert.NotNull(Shown("InfoButton"));
+			Assert.NotNull(Fingers.Shown("InfoButton"));
 			NoExceptions();
 		}
 

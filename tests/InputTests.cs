@@ -20,15 +20,10 @@ namespace Tests
 		static Vector2 Centre { get { return new Vector2(Screen.width / 2, Screen.height / 2); } }
 
 		/// <summary>Starts the app and waits out its 5 s fly-in to the Earth.</summary>
-		static Host Start()
+		static void Start()
 		{
-			Player.Reset();
-			Debug.unityLogger.logEnabled = false;
-			Host host = new Host(TextWriter.Null);
-			host.Start();
-			host.Wait(5.5f);
+			Fingers.StartMain(5.5f);
 			Assert.False(SolarSystem.CameraAnimatorPending);
-			return host;
 		}
 
 		static string Caption()
@@ -241,7 +236,8 @@ namespace Tests
 		[Fact]
 		public void BackKeyClosesThePanelThenQuitsAndTurningTheScreenRescalesTheView()
 		{
-			Host host = Start();
+			Start();
+			Host host = new Host(TextWriter.Null);
 			PanelManager panels = GameObject.Find("PanelManager").GetComponent<PanelManager>();
 			Rect search = GameObject.Find("SearchButton").GetComponent<Button>().ScreenRect;
 			host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", search.center.x, search.center.y));
@@ -312,52 +308,6 @@ namespace Tests
 			Assert.Equal("begin move2 end", gesture(() => Fingers.Pinch(at, 2, 30, new Vector2(200, 0))));
 			Assert.Equal("begin right end", gesture(() => Fingers.MouseDrag(at, at + new Vector2(50, 0), 0.3f, "right")));
 			Assert.Equal("wheel", gesture(() => Fingers.Wheel(1)));
-		}
-	}
-
-	/// <summary>The example host's input commands, going on behind the licence refusal.</summary>
-	static class Fingers
-	{
-		static readonly Host host = new Host(TextWriter.Null) { StopAtQuit = false };
-
-		static string N(float v)
-		{
-			return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		}
-
-		static string P(Vector2 v)
-		{
-			return N(v.x) + " " + N(v.y);
-		}
-
-		public static void Wait(float seconds)
-		{
-			host.Wait(seconds);
-		}
-
-		public static void Tap(Vector2 at)
-		{
-			host.Execute("tap " + P(at));
-		}
-
-		public static void Drag(Vector2 from, Vector2 to, float seconds)
-		{
-			host.Execute("drag " + P(from) + " " + P(to) + " " + N(seconds));
-		}
-
-		public static void Pinch(Vector2 centre, float factor, float degrees = 0, Vector2 offset = default(Vector2))
-		{
-			host.Execute("pinch " + P(centre) + " " + N(factor) + " " + N(degrees) + " " + P(offset));
-		}
-
-		public static void Wheel(float delta)
-		{
-			host.Execute("wheel " + N(delta));
-		}
-
-		public static void MouseDrag(Vector2 from, Vector2 to, float seconds, string how)
-		{
-			host.Execute("drag " + P(from) + " " + P(to) + " " + N(seconds) + " " + how);
 		}
 	}
 }

@@ -18,18 +18,17 @@ namespace Tests
 	public class MenuTests : IDisposable
 	{
 		readonly string dir = Directory.CreateTempSubdirectory().FullName;
-		readonly List<string> log = new List<string>();
+		readonly LogLines log = new LogLines();
 		IMenuController menu;
 
 		public MenuTests()
 		{
-			Application.logMessageReceived += OnLog;
 			Start();
 		}
 
 		public void Dispose()
 		{
-			Application.logMessageReceived -= OnLog;
+			log.Dispose();
 			// The settings are static: leave them as a first start finds them.
 			States.displayMode = States.DisplayMode.Plain;
 			States.isOrreryMode = States.isSounds = States.isMusic = true;
@@ -40,31 +39,17 @@ namespace Tests
 			Directory.Delete(dir, true);
 		}
 
-		void OnLog(string text, string stack, LogType type)
-		{
-			log.Add(text);
-		}
-
 		/// <summary>Starts the app, as at a new start of the device, and opens the menu with its button.</summary>
 		void Start()
 		{
-			Player.Reset();
-			Debug.unityLogger.logEnabled = false;
-			Player.SetPaths(dir);
-			SearchIndex.Instance.Clear();
-			new Example.Host(TextWriter.Null).Start();
-			Run(7);
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
-			Run(0.5f);
-			menu = SolarWalkUI.Instance;
-		}
-
-		static void Run(float seconds)
-		{
-			for (int i = 0; i < Mathf.RoundToInt(seconds * 60); i++)
+			Fingers.StartMain(7, () =>
 			{
-				Player.Frame();
-			}
+				Player.SetPaths(dir);
+				SearchIndex.Instance.Clear();
+			});
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
+			Fingers.Wait(0.5f);
+			menu = SolarWalkUI.Instance;
 		}
 
 		static T Visible<T>(Func<T, bool> which) where T : Control
@@ -82,17 +67,6 @@ namespace Tests
 			return Visible<ListItem>(r => r.name == row).transform.Find("Comment").GetComponent<SpriteText>().Text;
 		}
 
-		static void Tap(Control control)
-		{
-			Vector2 p = control.ScreenRect.center;
-			for (int f = 0; f < 3; f++)
-			{
-				Input.SetTouches(new[] { new Touch { position = p, rawPosition = p, tapCount = 1, phase = f == 0 ? TouchPhase.Began : f == 1 ? TouchPhase.Moved : TouchPhase.Ended } });
-				Player.Frame();
-			}
-			Input.SetTouches();
-		}
-
 		static Planet Earth
 		{
 			get { return SolarSystem.Instance.earth; }
@@ -107,14 +81,14 @@ namespace Tests
 			Assert.Equal(3, new[] { "Sounds", "Music", "English" }.Count(t => Text(t) != null));
 
 			Assert.Equal("Off", Comment("SETTINGS_ANAGLYPH"));
-			Tap(Text("Red-cyan 3D"));
+			Fingers.Tap(Text("Red-cyan 3D"));
 			Assert.True(States.IsAnaglyphDisplayMode);
 			Assert.Equal("On", Comment("SETTINGS_ANAGLYPH"));
 
-			Tap(Text("Rate the app"));
+			Fingers.Tap(Text("Rate the app"));
 			Assert.NotNull(Text("Rate in the store"));
 			Assert.Null(Text("Orrery view"));
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "BackButton"));
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "BackButton"));
 			Assert.NotNull(Text("Orrery view"));
 		}
 
@@ -124,7 +98,7 @@ namespace Tests
 			Assert.Equal(SolarSystem.State.OrreryMode, SolarSystem.SLWState);
 			menu.SetBoolean("Orrery", false);
 			Assert.Equal(SolarSystem.State.TurnOrreryOff, SolarSystem.SLWState);
-			Run(6);
+			Fingers.Wait(6);
 			Assert.Equal(SolarSystem.State.ProportionalMode, SolarSystem.SLWState);
 			Assert.False(menu.GetBoolean("Orrery"));
 			Assert.Equal(Earth.RealRadius, Earth.Radius);
@@ -140,10 +114,10 @@ namespace Tests
 				SolarSystem.SinglePlanetMode = false;
 			}
 			Assert.Equal(SolarSystem.State.TurnOrreryOn, SolarSystem.SLWState);
-			Run(1);
+			Fingers.Wait(1);
 			Color popup = GameObject.Find("SolarAnimator/StereoInfo").GetComponent<Renderer>().material.GetColor("_Color");
 			Assert.InRange(popup.a, 0.01f, 0.99f);
-			Run(5);
+			Fingers.Wait(5);
 			Assert.Equal(SolarSystem.State.OrreryMode, SolarSystem.SLWState);
 			Assert.True(States.isOrreryMode);
 			Assert.Equal(Earth.MultRadius * Earth.RealRadius, Earth.Radius);
@@ -154,17 +128,17 @@ namespace Tests
 		public void RedCyanHidesTheInfoButtonAndHintsOnce()
 		{
 			menu.SetBoolean("Anaglyph", true);
-			Run(1);
+			Fingers.Wait(1);
 			Assert.True(menu.GetBoolean("Anaglyph"));
 			Assert.NotNull(SolarSystem.Instance.SolarCameraManager.LeftAnaglyphMainCamera);
 			Assert.Equal(Localization.Localize("StereoInfoBody"), GameObject.Find("StereoInfo").GetComponent<TextMesh>().text.Replace("\n", " "));
 			SolarWalkUI.Instance.SolarSystemTouchEnd();
-			Run(1);
+			Fingers.Wait(1);
 			Assert.Null(Visible<Evrerel.Interface.Button>(b => b.name == "InfoButton"));
 			Assert.Equal(1, PlayerPrefs.GetInt("DisplayMode"));
 
 			menu.SetBoolean("Anaglyph", false);
-			Run(1);
+			Fingers.Wait(1);
 			Assert.Null(SolarSystem.Instance.SolarCameraManager.LeftAnaglyphMainCamera);
 			Assert.NotNull(Visible<Evrerel.Interface.Button>(b => b.name == "InfoButton"));
 			menu.SetBoolean("Anaglyph", true);
@@ -178,12 +152,12 @@ namespace Tests
 			Assert.True(player.Music.isPlaying);
 			menu.SetBoolean("Music", false);
 			menu.SetBoolean("Sound", false);
-			Run(0.1f);
+			Fingers.Wait(0.1f);
 			Assert.False(player.Music.isPlaying);
 			Assert.False(Audio.IsSoundsOn());
 			Assert.Equal(0, PlayerPrefs.GetInt("Sound", 1) + PlayerPrefs.GetInt("Music", 1));
 			menu.SetBoolean("Music", true);
-			Run(0.1f);
+			Fingers.Wait(0.1f);
 			Assert.True(player.Music.isPlaying);
 		}
 
@@ -191,14 +165,14 @@ namespace Tests
 		public void ALanguageFromTheListRestartsTheAppInIt()
 		{
 			menu.PerformAction("OpenLanguage", null);
-			Run(0.1f);
+			Fingers.Wait(0.1f);
 			Assert.NotNull(Text("Language of the device"));
-			Tap(Text("Русский"));
+			Fingers.Tap(Text("Русский"));
 			Assert.Equal("ru", Localization.activeLanguage);
-			Run(9);
+			Fingers.Wait(9);
 			Assert.NotNull(Text("Земля"));
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
-			Run(0.5f);
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
+			Fingers.Wait(0.5f);
 			Assert.NotNull(Text("Режим планетария"));
 			Assert.NotNull(Text("Русский"));
 		}
@@ -207,17 +181,17 @@ namespace Tests
 		public void ShareShowsTheSheetWhoseButtonsShareOrHideIt()
 		{
 			menu.PerformAction("Share", null);
-			Run(1);
+			Fingers.Wait(1);
 			Assert.NotNull(Visible<Evrerel.Interface.Button>(b => b.name == "btnShare"));
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "btnCancel"));
-			Run(1);
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "btnCancel"));
+			Fingers.Wait(1);
 			Assert.Null(Visible<Evrerel.Interface.Button>(b => b.name == "btnShare"));
 
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "MenuButton"));
 			menu.PerformAction("Share", null);
-			Run(1);
-			Tap(Visible<Evrerel.Interface.Button>(b => b.name == "btnShare"));
-			Run(0.5f);
+			Fingers.Wait(1);
+			Fingers.Tap(Visible<Evrerel.Interface.Button>(b => b.name == "btnShare"));
+			Fingers.Wait(0.5f);
 			string screenshot = Path.Combine(dir, "screenshot.png");
 			Assert.True(File.Exists(screenshot));
 			Assert.Contains(log, l => l.StartsWith("Share sheet stand-in: message \"Look at the solar system in 3D!") && l.Contains(screenshot));
@@ -229,7 +203,7 @@ namespace Tests
 			menu.PerformAction("SendFeedback", null);
 			Assert.Contains(log, l => l.StartsWith("E-mail stand-in: to support@company.example") && l.Contains(Evrerel.Device.GetDeviceDescription()));
 			menu.PerformAction("OpenItem", "Rate");
-			Run(0.1f);
+			Fingers.Wait(0.1f);
 			Assert.NotNull(Text("Rate in the store"));
 			menu.PerformAction("RateWithValue", "5");
 			Assert.True(SolarWalkUI.Instance.AlertManagerInstance.RateCenter.Rated);
@@ -271,7 +245,7 @@ namespace Tests
 			menu.SetBoolean("Orrery", false);
 			menu.SetBoolean("Anaglyph", true);
 			menu.SetBoolean("Sound", false);
-			Run(5);
+			Fingers.Wait(5);
 			PlayerPrefs.Save(); // as the engine does when the app ends
 			Start();
 			Assert.Equal(SolarSystem.State.ProportionalMode, SolarSystem.SLWState);

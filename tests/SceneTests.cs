@@ -11,12 +11,7 @@ namespace Tests
 		[Fact]
 		public void TheMainSceneStartsOnEarthWithTheBodiesPlacedByDate()
 		{
-			Player.Reset();
-			Debug.unityLogger.logEnabled = false;
-			Evrerel.Interface.SearchIndex.Instance.Clear();
-			Host host = new Host(TextWriter.Null);
-			host.Start();
-			host.Wait(7);
+			Fingers.StartMain(7, () => Evrerel.Interface.SearchIndex.Instance.Clear());
 
 			Assert.Equal("earth", SolarSystem.Instance.SelectedPlanet.name);
 			Assert.False(RunApplication.IsActive());

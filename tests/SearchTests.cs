@@ -18,14 +18,12 @@ namespace Tests
 
 		public SearchScene()
 		{
-			Player.Reset();
-			Debug.unityLogger.logEnabled = false;
-			Player.SetPaths(Directory.CreateTempSubdirectory().FullName);
-			Localization.activeLanguage = "en";
-			SearchIndex.Instance.Clear();
-			var host = new Example.Host(TextWriter.Null);
-			host.Start();
-			host.Wait(7);
+			Fingers.StartMain(7, () =>
+			{
+				Player.SetPaths(Directory.CreateTempSubdirectory().FullName);
+				Localization.activeLanguage = "en";
+				SearchIndex.Instance.Clear();
+			});
 			Panels = GameObject.Find("PanelManager").GetComponent<PanelManager>();
 		}
 	}
@@ -43,31 +41,6 @@ namespace Tests
 			panels = scene.Panels;
 		}
 
-		static void Run(float seconds)
-		{
-			for (int i = 0; i < Mathf.RoundToInt(seconds * 60); i++)
-			{
-				Player.Frame();
-			}
-		}
-
-		static Control Shown(string name)
-		{
-			return MouseManager.Controls.FirstOrDefault(c => c.name == name && c.Visible);
-		}
-
-		static void Tap(string name)
-		{
-			Vector2 p = Shown(name).ScreenRect.center;
-			foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-			{
-				Input.SetTouches(new Touch { position = p, phase = phase, tapCount = 1 });
-				Player.Frame();
-			}
-			Input.SetTouches();
-			Player.Frame();
-		}
-
 		static void Type(string text)
 		{
 			Input.SetInputString(text);
@@ -76,16 +49,14 @@ namespace Tests
 
 		static void Back()
 		{
-			Input.SetKey(KeyCode.Escape, true);
-			Player.Frame();
-			Input.SetKey(KeyCode.Escape, false);
-			Run(0.5f);
+			Fingers.Key(KeyCode.Escape);
+			Fingers.Wait(0.5f);
 		}
 
 		SearchView Open()
 		{
 			panels.Open<SearchView>();
-			Run(0.5f);
+			Fingers.Wait(0.5f);
 			return panels.GetPanel<SearchView>();
 		}
 
@@ -97,13 +68,13 @@ namespace Tests
 		[Fact]
 		public void SearchButtonTypeAndSelectFliesToTheBody()
 		{
-			Run(3);
-			Tap("SearchButton");
-			Run(0.5f);
+			Fingers.Wait(3);
+			Fingers.Tap(Fingers.Shown("SearchButton"));
+			Fingers.Wait(0.5f);
 			Assert.True(panels.GetPanel<SearchView>().Opened);
 			Type("mar");
-			Tap("Item Mars");
-			Run(4);
+			Fingers.Tap(Fingers.Shown("Item Mars"));
+			Fingers.Wait(4);
 			Assert.False(panels.IsAnyOpened);
 			Assert.Equal("mars", SolarSystem.CurrentPlanet.name);
 		}
@@ -114,7 +85,7 @@ namespace Tests
 			SearchView view = Open();
 			Type("MAR");
 			Assert.Equal(new[] { "Mars" }, Found(view));
-			Assert.NotNull(Shown("Item Mars"));
+			Assert.NotNull(Fingers.Shown("Item Mars"));
 			Type("\b\b\bluna");
 			Assert.Equal(new[] { "Moon" }, Found(view));
 			Type("\b\b\b\bspace station");
@@ -139,9 +110,9 @@ namespace Tests
 			Assert.Equal("Sirius", tabs[1][0].Items[0].displayName);
 			Assert.Contains("ISS", tabs[2][0].Items.Select(i => i.displayName));
 
-			Tap("Tab2");
-			Assert.NotNull(Shown("Item ISS"));
-			Tap("Tab0");
+			Fingers.Tap(Fingers.Shown("Tab2"));
+			Assert.NotNull(Fingers.Shown("Item ISS"));
+			Fingers.Tap(Fingers.Shown("Tab0"));
 			Back();
 		}
 
@@ -153,8 +124,8 @@ namespace Tests
 			Type("zzz");
 			Assert.Equal(new[] { "Nothing found" }, Found(view));
 			Assert.False(view.SearchProvider.SearchResults[0].Items[0].isSelectable);
-			Tap("Item Nothing found");
-			Run(0.5f);
+			Fingers.Tap(Fingers.Shown("Item Nothing found"));
+			Fingers.Wait(0.5f);
 			Assert.True(view.Opened);
 			Assert.Same(before, SolarSystem.CurrentPlanet);
 			Back();
@@ -164,11 +135,11 @@ namespace Tests
 		public void BackKeyLeavesAPageThenClosesThePanel()
 		{
 			SearchView view = Open();
-			Tap("Item Dwarf planets and asteroids");
-			Assert.NotNull(Shown("Item Ceres"));
+			Fingers.Tap(Fingers.Shown("Item Dwarf planets and asteroids"));
+			Assert.NotNull(Fingers.Shown("Item Ceres"));
 			Back();
 			Assert.True(view.Opened);
-			Assert.NotNull(Shown("Item Sun"));
+			Assert.NotNull(Fingers.Shown("Item Sun"));
 			Back();
 			Assert.False(view.Opened);
 			Assert.False(panels.IsAnyOpened);

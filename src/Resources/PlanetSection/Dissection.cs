@@ -28,7 +28,8 @@ public static class DissectionPrefabs
 		GameObject outer = PrefabParts.Child(root, name);
 		MeshRenderer shell = PrefabParts.Renderer(outer, "Surface/Planet");
 		Material layers = new Material(Shader.Find("Surface/SolidNoLit")) { name = name + "Layers" };
-		shell.sharedMaterials = new[] { new Material(Shader.Find("Surface/Planet")) { name = name + "Outer" }, layers };
+		shell.sharedMaterial.name = name + "Outer";
+		shell.sharedMaterials = new[] { shell.sharedMaterial, layers };
 		GameObject sector = PrefabParts.Child(root, name + "_Outer_Sector");
 		PrefabParts.Renderer(sector, "Surface/Planet");
 

@@ -93,7 +93,9 @@ public static class InfoViewPrefab
 			Add<TextList>(content.gameObject, "InteriorList", Control.anchor.BOTH_SIDE, Control.anchor.BOTH_SIDE, Vector2.zero);
 			Add<WebView>(content.gameObject, "WebWiki", Control.anchor.BOTH_SIDE, Control.anchor.BOTH_SIDE, Vector2.zero);
 			Add<GalleryVList>(content.gameObject, "GalleryList", Control.anchor.BOTH_SIDE, Control.anchor.BOTH_SIDE, Vector2.zero);
-			Background(content.gameObject, "border", false);
+			Sprite9 border = Background(content.gameObject, "border", false);
+			border.Anchor[1] = Control.anchor.MAX_SIDE;
+			border.DesignSize.y = 1;
 
 			Add<BigGalleryView>(root, "BigGallery", Control.anchor.BOTH_SIDE, Control.anchor.BOTH_SIDE, Vector2.zero);
 
@@ -138,17 +140,13 @@ public static class InfoViewPrefab
 	}
 
 	/// <summary>A stretched dark backing; panel backings take the taps, so they do not reach the 3D view.</summary>
-	static void Background(GameObject parent, string name, bool takesTaps)
+	static Sprite9 Background(GameObject parent, string name, bool takesTaps)
 	{
 		Sprite9 back = Add<Sprite9>(parent, name, Control.anchor.BOTH_SIDE, Control.anchor.BOTH_SIDE, Vector2.zero);
 		PrefabParts.Renderer(back.gameObject, "Interface/Sprite");
 		back.color = Back;
 		back.MouseControl = takesTaps;
-		if (name == "border")
-		{
-			back.Anchor[1] = Control.anchor.MAX_SIDE;
-			back.DesignSize.y = 1;
-		}
+		return back;
 	}
 
 	static Sprite Icon(GameObject parent, string name, float size, Control.anchor side)
