@@ -26,6 +26,12 @@ namespace Tests
 				Vector3 expected = (Vector3)(p.Trajectory.GetOriginalPosition(jd) * p.LocalMultiplier * p.GlobalMultiplier);
 				Assert.True(Vector3.Distance(expected, p.LastMyPosition) < 0.01f * expected.magnitude, p.name);
 			}
+
+			// The licence server refuses: the licence component turns itself off and the app quits.
+			Assert.False(Player.QuitRequested);
+			Fingers.Wait(5);
+			Assert.False(Object.FindObjectOfType<GooglePlay>().enabled);
+			Assert.True(Player.QuitRequested);
 		}
 	}
 }

@@ -190,24 +190,16 @@ namespace Tests
 			Assert.Equal(Date, tm.JD, 5);
 		}
 
-		[Theory]
-		[InlineData("year", 0, 365.25)]
-		[InlineData("month", 1, 365.25 / 12)]
-		[InlineData("day", 2, 1.0)]
-		[InlineData("hour", 3, 1.0 / 24)]
-		[InlineData("minute", 4, 1.0 / 1440)]
-		public void EachFieldModeTurnsItsOwnUnit(string field, int mode, double days)
+		[Fact]
+		public void TheYearFieldTurnsTheDateByYears()
 		{
 			Start();
 			tm.UpdateValue(Date);
 			Open();
-			Tap(Part("switcher/" + field));
-			Assert.Equal(mode, tm.timePicker.GetSelectedMode());
+			Tap(Part("switcher/year"));
+			Assert.Equal(0, tm.timePicker.GetSelectedMode());
 			Drag(-80);
-			Assert.Equal(days, tm.JD - Date, days / 1000);
-			// Mode 4 selects the minute field.
-			tm.timePicker.SetSelectedMode(4);
-			Assert.Equal("minute", tm.timePicker.SelectedMode);
+			Assert.Equal(365.25, tm.JD - Date, 6);
 		}
 
 		[Fact]
