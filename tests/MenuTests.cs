@@ -175,6 +175,12 @@ namespace Tests
 			Fingers.Wait(0.5f);
 			Assert.NotNull(Text("Режим планетария"));
 			Assert.NotNull(Text("Русский"));
+
+			((IMenuController)SolarWalkUI.Instance).PerformAction("OpenLanguage", null);
+			Fingers.Wait(0.1f);
+			Fingers.Tap(Text("Deutsch"));
+			Fingers.Wait(9);
+			Assert.NotNull(Text("Erde"));
 		}
 
 		[Fact]
