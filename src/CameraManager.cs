@@ -204,7 +204,11 @@ public class CameraManager : BaseCameraManager
 		_externalCameras = new List<Camera>{MainCamera, SkyCamera, StarCamera, StarLabelCamera, HudCamera};
 		_deviceCameras = new List<Camera> (_externalCameras);
 		_deviceCameras.Add (InterfaceCamera);
+	}
 
+	// Subscribed on each enable, since OnDisable removes the handlers.
+	void OnEnable ()
+	{
         SunEffectManager.Instance.EffectActive += EnableSunEffect;
 		SunEffectManager.Instance.ObjectChanged += SetSurfaceEffectParams;
 	}
@@ -437,18 +441,18 @@ public class CameraManager : BaseCameraManager
 	public void UpdateDisplayMode ()
 	{
 		States.DisplayMode mode = States.displayMode;
-		// The old mode is torn down before the new one is built. The mode is stored only at the
-		// end, so it still names the old mode while those run.
+		// The old mode is torn down before the new one is built. The new mode is stored between,
+		// so SetZNear at the end of the build already sets the new eye cameras.
 		if (mode == cameraManagerDisplayMode) return;
 		if (cameraManagerDisplayMode == States.DisplayMode.Anaglyph)
 			TurnAnaglyphOff ();
 		else if (cameraManagerDisplayMode == States.DisplayMode.StereoTV)
 			TurnStereoTvOff ();
+		cameraManagerDisplayMode = mode;
 		if (mode == States.DisplayMode.Anaglyph)
 			TurnAnaglyphOn ();
 		else if (mode == States.DisplayMode.StereoTV)
 			TurnStereoTvOn ();
-		cameraManagerDisplayMode = mode;
 	}
 
 	#endregion

@@ -363,9 +363,11 @@ public class CamerasEffectsManager : MonoBehaviour
 
     public void AddMainCamera(Camera camera)
     {
-        // The manager renders this camera, so Unity must not render it as well. The list is
-        // re-sorted so depth order holds after every add.
-        camera.enabled = false;
+        // While effects are on, the manager renders this camera, so Unity must not render it as
+        // well; otherwise EnableEffects disables it later. The list is re-sorted so depth order
+        // holds after every add.
+        if (isVisualEffectsActiveHDR || isVisualEffectsActiveBlur)
+            camera.enabled = false;
         mainCameras.Add(camera);
         mainCameras.Sort((x, y) => x.depth.CompareTo(y.depth));
     }

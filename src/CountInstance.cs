@@ -9,14 +9,18 @@ public class CountInstance : MonoBehaviour {
 
     public CountInstance()
     {
-        string typeName = GetType().Name;
-        if (!instanceCount.ContainsKey(typeName))
+        // The finalizer thread also changes the counts.
+        lock (instanceCount)
         {
-            instanceCount[typeName] = 0;
-        }
+            string typeName = GetType().Name;
+            if (!instanceCount.ContainsKey(typeName))
+            {
+                instanceCount[typeName] = 0;
+            }
 
-        instanceCount[typeName]++;
-        Debug.Log(typeName + " constructor count = " + instanceCount[typeName]);
+            instanceCount[typeName]++;
+            Debug.Log(typeName + " constructor count = " + instanceCount[typeName]);
+        }
     }
 
     /// <summary>
@@ -24,8 +28,11 @@ public class CountInstance : MonoBehaviour {
     /// </summary>
     ~CountInstance()
     {
-        string typeName = GetType().Name;
-        instanceCount[typeName]--;
-        Debug.Log(typeName + " destructor count = " + instanceCount[typeName]);
+        lock (instanceCount)
+        {
+            string typeName = GetType().Name;
+            instanceCount[typeName]--;
+            Debug.Log(typeName + " destructor count = " + instanceCount[typeName]);
+        }
     }
 }

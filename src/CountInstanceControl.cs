@@ -12,14 +12,18 @@ public class CountInstanceControl : Control
 
     public CountInstanceControl()
     {
-        string typeName = GetType().Name;
-        if (!instanceCount.ContainsKey(typeName))
+        // The finalizer thread also changes the counts.
+        lock (instanceCount)
         {
-            instanceCount[typeName] = 0;
-        }
+            string typeName = GetType().Name;
+            if (!instanceCount.ContainsKey(typeName))
+            {
+                instanceCount[typeName] = 0;
+            }
 
-        instanceCount[typeName]++;
-        Debug.Log(typeName + " constructor count = " + instanceCount[typeName]);
+            instanceCount[typeName]++;
+            Debug.Log(typeName + " constructor count = " + instanceCount[typeName]);
+        }
     }
 
     /// <summary>
@@ -27,8 +31,11 @@ public class CountInstanceControl : Control
     /// </summary>
     ~CountInstanceControl()
     {
-        string typeName = GetType().Name;
-        instanceCount[typeName]--;
-        Debug.Log(typeName + " destructor count = " + instanceCount[typeName]);
+        lock (instanceCount)
+        {
+            string typeName = GetType().Name;
+            instanceCount[typeName]--;
+            Debug.Log(typeName + " destructor count = " + instanceCount[typeName]);
+        }
     }
 }

@@ -160,7 +160,8 @@ public class FlaresManager : MonoBehaviour
         screenPos.y = (screenPos.y - 0.5f) * screenHeight;
         screenPos.z = 10;
 
-        flareMaterial.color = new Color(flaresLastLuminance, flaresLastLuminance, flaresLastLuminance);
+        if (flareMaterial != null)
+            flareMaterial.color = new Color(flaresLastLuminance, flaresLastLuminance, flaresLastLuminance);
 
         Vector3 middle = new Vector3(0, 0, 10);
         Vector3 mVec = middle - screenPos;

@@ -82,10 +82,7 @@ public class GLLine : MonoBehaviour
         TargetAlpha = 1;
     }
 
-    /// <summary>
-    /// Named Destroy, not OnDestroy, so Unity does not call it on its own.
-    /// </summary>
-    void Destroy()
+    void OnDestroy()
     {
         // free GC handles
         Data = null;

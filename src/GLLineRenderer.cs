@@ -37,6 +37,12 @@ public class GLLineRenderer : MonoBehaviour
             for (int i = 0; i < Lines.Count; i++)
             {
                 var line = Lines[i];
+                // A destroyed line compares equal to null and leaves the list.
+                if (line == null)
+                {
+                    Lines.RemoveAt(i--);
+                    continue;
+                }
 
                 float alpha = line.color.a;
                 // Alpha moves toward TargetAlpha at one unit per second, and only while this

@@ -69,8 +69,9 @@ public class GLPointsData
     public void SetPointAlpha(int index, float alpha)
     {
         // Only the buffer changes here, not Colors, so a later UpdateVBO brings back the stored
-        // colour.
-        ColorByte[] arr = new ColorByte[] { new ColorByte(1, 1, 1, alpha) };
+        // alpha. The point keeps its colour.
+        ColorByte c = Colors[index];
+        ColorByte[] arr = new ColorByte[] { new ColorByte(c.r / 255f, c.g / 255f, c.b / 255f, alpha) };
         Platform.GLPoints.UpdatePointColor(this.VBO, index, arr);
     }
 

@@ -25,7 +25,7 @@ public class LoadingCamera : Control {
 	void Update () {
 		// Half the screen height as orthographic size makes one world unit one pixel; this is
 		// reapplied every frame so a resize or rotation is picked up.
-		GetComponent<Camera>().orthographicSize = Screen.height / 2;
+		GetComponent<Camera>().orthographicSize = Screen.height / 2f;
 	    transform.position = new Vector3(0, 0, 0);
 	    message.SetExpectedWidth(Math.Min(Screen.width, Screen.height) / PixelScale - message.BorderMin.x - message.BorderMax.x);
 	    Layout();

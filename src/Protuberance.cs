@@ -149,7 +149,7 @@ public class Protuberance : MonoBehaviour {
 			else {
 				Shader sh = Shader.Find("Proto");
 				spMainRenderer.material.shader = sh;
-				spMain.gameObject.layer = 0;
+				spMain.gameObject.layer = gameObject.layer;
 				spAnaglyph.gameObject.SetActive(false);				
 			}
 		}

@@ -71,6 +71,8 @@ public class StereoTVCameras : MonoBehaviour
 		// Cleanup expects Init to have run, because the eye textures are not null-checked.
 		LeftTexture.Release();
 		RightTexture.Release();
+		Destroy(LeftTexture);
+		Destroy(RightTexture);
 		
 		if (null != LeftCamera)
 		{

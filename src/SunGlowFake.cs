@@ -132,6 +132,7 @@ public class SunGlowFake : MonoBehaviour
 		if( glow1ObjectR != null )
 		{
 			glow1ObjectR.SetActive( false );
+			Destroy( glow1ObjectR.GetComponent<Renderer>().sharedMaterial );
 			Destroy( glow1ObjectR );
 			glow1ObjectR = null;
 		}
@@ -139,6 +140,7 @@ public class SunGlowFake : MonoBehaviour
 		if( glow2ObjectR != null )
 		{
 			glow2ObjectR.SetActive( false );
+			Destroy( glow2ObjectR.GetComponent<Renderer>().sharedMaterial );
 			Destroy( glow2ObjectR );
 			glow1ObjectR = null;
 		}
@@ -224,6 +226,9 @@ public class SunGlowFake : MonoBehaviour
 			glow1ObjectR.SetActive( false );
 			glow2ObjectR.SetActive( false );
 			
+			// The copied right-eye materials go with their objects.
+			Destroy( glow1ObjectRenderer_R.sharedMaterial );
+			Destroy( glow2ObjectRenderer_R.sharedMaterial );
 			glow1ObjectRenderer_R = null;
 			glow2ObjectRenderer_R = null;
 			

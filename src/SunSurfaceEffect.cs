@@ -125,9 +125,9 @@ public class SunSurfaceEffect : MonoBehaviour
 
     public void FourTapCone(RenderTexture source, RenderTexture dest, int iteration, Material bm)
     {
-        // The offset is the same on every pass and does not depend on the iteration. With 3
-        // iterations and spread 0.3 it is 0.5 + 0.9 = 1.4, giving taps at (±1.4, ±1.4).
-        float off = 0.5f + blurIterations * blurSpread;
+        // The offset widens with each pass. With spread 0.3 the third pass (iteration 2) has
+        // 0.5 + 0.6 = 1.1, giving taps at (±1.1, ±1.1).
+        float off = 0.5f + iteration * blurSpread;
 
         // Tells Unity that drawing over unrestored contents is intended, which suppresses its
         // restore warning.
@@ -251,8 +251,7 @@ public class SunSurfaceEffect : MonoBehaviour
         // glow
         if (enableBlur)
         {
-            // Clamped back into the public field, so values above 30 are stored as 30. FourTapCone
-            // also reads this field for its tap offset.
+            // Clamped back into the public field, so values above 30 are stored as 30.
             blurIterations = Mathf.Clamp(blurIterations, 0, 30);
             blurMaterial.color = glowTint;
             DownSample4x(rt_h, rt_rgbm1);
@@ -368,6 +367,8 @@ public class SunSurfaceEffect : MonoBehaviour
             Graphics.Blit(rt_rgbm2, targetTex, screenBlendMaterial, 2);//last,we send rt_rgb to rt_h
         }
 
+        // The helper camera lets go of its target before the textures go back to the pool.
+        tempCam.targetTexture = null;
         RenderTexture.ReleaseTemporary(rt_h);  // rt_h can not release earlier then rt_rgbm
 
         RenderTexture.ReleaseTemporary(rt_rgbm1);

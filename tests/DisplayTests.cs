@@ -61,6 +61,7 @@ namespace Tests
 			Assert.False(cameras.MainCamera.enabled);
 			StereoTVCameras tv = cameras.GetComponent<StereoTVCameras>();
 			Assert.Same(tv.LeftTexture, cameras.Main.Left.targetTexture);
+			Assert.Equal(cameras.StarCamera.projectionMatrix, cameras.Main.Left.projectionMatrix);
 			Assert.Same(tv.RightTexture, cameras.Hud.Right.targetTexture);
 			Assert.Same(tv.LeftTexture, ExternalScreenManager.deviceTextureScript.activeTexture);
 			Assert.Equal(1 << LayerMask.NameToLayer("HudL"), cameras.Hud.Left.cullingMask);
@@ -68,8 +69,10 @@ namespace Tests
 			Assert.Equal(LayerMask.NameToLayer("HudL"), earthL.gameObject.layer);
 			Player.Frame();
 
-			// Without the display the mode falls back to plain and the pairs go.
+			// Without the display the mode falls back to plain and the pairs go, with their textures.
 			Display.Disconnect();
+			Player.Frame();
+			Assert.True(tv.LeftTexture == null);
 			Assert.Equal(States.DisplayMode.Plain, States.displayMode);
 			Assert.False(cameras.IsStereoTV);
 			Assert.True(cameras.MainCamera.enabled);

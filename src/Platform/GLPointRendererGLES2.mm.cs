@@ -77,9 +77,11 @@ namespace Platform
 		}
 		
 		public delegate void OnGenerateArraysCallback(int eventID, PointRendererArrays res);
+		// Held here, so the native side never calls a collected delegate.
+		private static readonly OnGenerateArraysCallback generateArraysCallBack = GenerateArraysCallBack;
 		public virtual void RegisterGenerateCallback()
 		{
-			Native.__setGenerateArraysCallback(GenerateArraysCallBack);
+			Native.__setGenerateArraysCallback(generateArraysCallBack);
 		}
 		
 		[MonoPInvokeCallback(typeof(OnGenerateArraysCallback))]

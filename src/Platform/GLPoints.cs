@@ -48,7 +48,7 @@ namespace Platform
 		public static void GenerateArrays(Vector3[] vertices, ColorByte[] colors, float[] sizes, GLPointsData pData)
 		{
 			// Pinning keeps the GC from moving the arrays while their addresses are passed to
-			// native code. The handles are freed as soon as the call returns.
+			// native code. The handles are freed as soon as the call returns or throws.
 			GCHandle verteces = GCHandle.Alloc(vertices, GCHandleType.Pinned);
 			GCHandle vcolors = GCHandle.Alloc(colors, GCHandleType.Pinned);
 			GCHandle vsizes = GCHandle.Alloc(sizes, GCHandleType.Pinned);
@@ -59,10 +59,16 @@ namespace Platform
 			
 			// The count comes from vertices alone. Colors and sizes are expected to hold at least
 			// as many elements.
-			_impl.GenerateArrays(vertecesPtr, colorsPtr, sizesPtr, vertices.Length, pData);
-			verteces.Free();
-			vcolors.Free();
-			vsizes.Free();
+			try
+			{
+				_impl.GenerateArrays(vertecesPtr, colorsPtr, sizesPtr, vertices.Length, pData);
+			}
+			finally
+			{
+				verteces.Free();
+				vcolors.Free();
+				vsizes.Free();
+			}
 		}
 		
 		public static void DrawPointIssue(int cameraID)
@@ -82,8 +88,14 @@ namespace Platform
 			GCHandle verteces = GCHandle.Alloc(colors, GCHandleType.Pinned);
 			IntPtr verticesPtr = verteces.AddrOfPinnedObject();
 			
-			_impl.UpdatePointColor(arrays, index, verticesPtr);
-			verteces.Free();
+			try
+			{
+				_impl.UpdatePointColor(arrays, index, verticesPtr);
+			}
+			finally
+			{
+				verteces.Free();
+			}
 		}
 
 		public static void UpdatePointPosition(PointRendererArrays arrays, int index, float[] positions)
@@ -91,8 +103,14 @@ namespace Platform
 			GCHandle verteces = GCHandle.Alloc(positions, GCHandleType.Pinned);
 			IntPtr verticesPtr = verteces.AddrOfPinnedObject();
 			
-			_impl.UpdatePointPosition(arrays, index, verticesPtr);
-			verteces.Free();
+			try
+			{
+				_impl.UpdatePointPosition(arrays, index, verticesPtr);
+			}
+			finally
+			{
+				verteces.Free();
+			}
 		}
 	}
 	}

@@ -50,6 +50,10 @@ namespace Platform
 		[DllImport(ExtLib)] private static extern void __SetIsEditor (bool isEditor);
 		
 		private delegate void OnFullscreenDelegate(bool fullscreen);
+		/// <summary>
+		/// Held here, so the native side never calls a collected delegate.
+		/// </summary>
+		private static readonly OnFullscreenDelegate onFullscreen = OnFullscreenPrivate;
 		private delegate void OnResizeDelegate(float width, float height);
 		[DllImport (ExtLib)] private static extern bool __logMessage(string str);
 		
@@ -62,7 +66,7 @@ namespace Platform
 		{
 			// From here on, the native side calls OnFullscreenPrivate whenever the fullscreen
 			// state changes.
-			__registerOnFullscreenCallback(OnFullscreenPrivate);
+			__registerOnFullscreenCallback(onFullscreen);
 			__SetIsEditor(Application.platform == RuntimePlatform.OSXEditor);
 		}
 		

@@ -42,8 +42,8 @@ namespace lib
         }
     
         /// <summary>
-        /// Returns a new Texture2D that the caller owns. The material and render texture are not
-        /// released here.
+        /// Returns a new Texture2D that the caller owns. The material and render texture are
+        /// destroyed here.
         /// </summary>
         public static Texture MakeTextureAnaglyph(Texture texture, float offsetX)
         {
@@ -60,6 +60,8 @@ namespace lib
             newTexture.ReadPixels(new Rect(0f, 0f, newTexture.width, newTexture.height), 0, 0);
             newTexture.Apply();
             RenderTexture.active = tempRT;
+            UnityEngine.Object.Destroy(rendTexture);
+            UnityEngine.Object.Destroy(material);
             return newTexture;
         }
 
@@ -155,8 +157,7 @@ namespace lib
         }
         
         /// <summary>
-        /// RGB24 drops alpha from the saved PNG. OpenOrCreate does not truncate, so a shorter image
-        /// written over a longer file leaves the old trailing bytes.
+        /// RGB24 drops alpha from the saved PNG. An older file at the path is overwritten whole.
         /// </summary>
         public static void Texture2File(RenderTexture tex, string path) {
             RenderTexture tempRT = RenderTexture.active;
@@ -167,7 +168,8 @@ namespace lib
             texture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             texture.Apply();
             byte[] content = texture.EncodeToPNG();
-            using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write)) {
+            UnityEngine.Object.Destroy(texture);
+            using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write)) {
                 BinaryWriter writer = new BinaryWriter(fs);
                 writer.Write(content);
                 writer.Flush();

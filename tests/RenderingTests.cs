@@ -1,0 +1,37 @@
+using Evrerel.SolarWalk;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>What the cameras and the orbit lines hold on to in the running main scene.</summary>
+	public class RenderingTests
+	{
+		[Fact]
+		public void TheCamerasFollowTheSunEffectAfterTheManagerIsEnabledAgain()
+		{
+			Fingers.StartMain(7);
+			CameraManager cameras = SolarSystem.Instance.SolarCameraManager;
+			SunSurfaceEffect effect = cameras.MainCamera.GetComponent<SunSurfaceEffect>();
+			cameras.enabled = false;
+			cameras.enabled = true;
+
+			effect.enabled = true;
+			SunEffectManager.Instance.Deactivate();
+			Assert.False(effect.enabled);
+		}
+
+		[Fact]
+		public void ADestroyedOrbitLineUnpinsItsArrays()
+		{
+			Fingers.StartMain(7);
+			GLLine line = SolarSystem.Instance.mars.Trajectory.OrbitRenderer;
+			Assert.True(line.LineHandle.IsAllocated);
+
+			Object.Destroy(line.gameObject);
+			Player.Frame();
+			Assert.False(line.LineHandle.IsAllocated);
+			Assert.False(line.ColorsHandle.IsAllocated);
+		}
+	}
+}
