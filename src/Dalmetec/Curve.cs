@@ -51,7 +51,7 @@ namespace Dalmetec {
 					if (count % 2 != 0) {
 						// Odd cycles run backwards through the span by reflecting the wrapped
 						// time.
-						time = Keys[last].Time - Keys[first].Time - time;
+						time = Keys[first].Time + Keys[last].Time - time;
 					}
 					count = 0;
 					break;
@@ -75,7 +75,7 @@ namespace Dalmetec {
 				case Behavior.OSCILLATE:
 					time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
 					if (count % 2 != 0) {
-						time = Keys[last].Time - Keys[first].Time - time;
+						time = Keys[first].Time + Keys[last].Time - time;
 					}
 					count = 0;
 					break;

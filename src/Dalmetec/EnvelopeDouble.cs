@@ -17,7 +17,7 @@ namespace Dalmetec {
         public float Length
         {
             get {
-                // Unlike the other envelopes, no keys gives length 0 instead of throwing.
+                // Unlike most other envelopes, no keys gives length 0 instead of throwing.
                 if(Keys.Count == 0) {
                     return 0;
                 }
@@ -46,7 +46,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -61,7 +61,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -70,7 +70,7 @@ namespace Dalmetec {
             int prevIndex = 0;
 
             // Keys must be in ascending time order.
-            while (time > Keys[prevIndex + 1].Time) {
+            while (prevIndex + 1 < last && time > Keys[prevIndex + 1].Time) {
                 ++prevIndex;
             }
             int nextIndex = prevIndex + 1;

@@ -17,8 +17,8 @@ namespace Dalmetec {
 
         public float Length
         {
-            // Throws when there are no keys, though Evaluate accepts an empty list.
-            get { return Keys[Keys.Count - 1].Time; }
+            // No keys gives length 0, as Evaluate accepts an empty list.
+            get { return Keys.Count == 0 ? 0 : Keys[Keys.Count - 1].Time; }
         }
 
         public object Evaluate(float time) {
@@ -34,8 +34,8 @@ namespace Dalmetec {
             int last = Keys.Count - 1;
             int count = 0;
             // Behaviours other than constant, repeat and oscillate fall through with time
-            // unwrapped, so the scan below reads past the keys before the first and clamps via
-            // Lerp after the last.
+            // unwrapped, so the scan below stops at the end segment and Lerp clamps to the end
+            // key's value.
             if (time < Keys[first].Time) {
                 switch (PreBehave) {
                     case Behavior.CONSTANT: return Keys[first].Value;
@@ -47,7 +47,7 @@ namespace Dalmetec {
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
                             // Odd cycles mirror the wrapped time so the motion reverses.
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -62,7 +62,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -71,7 +71,7 @@ namespace Dalmetec {
             int prevIndex = 0;
 
             // Keys must be in ascending time order for this forward scan.
-            while (time > Keys[prevIndex + 1].Time) {
+            while (prevIndex + 1 < last && time > Keys[prevIndex + 1].Time) {
                 ++prevIndex;
             }
             int nextIndex = prevIndex + 1;

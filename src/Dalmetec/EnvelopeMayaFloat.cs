@@ -68,7 +68,7 @@ namespace Dalmetec {
 				case Behavior.OSCILLATE:
 					time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
 					if (count % 2 != 0) {
-						time = Keys[last].Time - Keys[first].Time - time;
+						time = Keys[first].Time + Keys[last].Time - time;
 					}
 					count = 0;
 					break;
@@ -89,7 +89,7 @@ namespace Dalmetec {
 				case Behavior.OSCILLATE:
 					time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
 					if (count % 2 != 0) {
-						time = Keys[last].Time - Keys[first].Time - time;
+						time = Keys[first].Time + Keys[last].Time - time;
 					}
 					count = 0;
 					break;

@@ -56,7 +56,7 @@ namespace Dalmetec {
 					time = Helper.Range(time, Keys[min].Time, Keys[max].Time, ref n);
 					if (n % 2 != 0) {
 						// Odd cycles are mirrored so the curve plays backwards every other period.
-						time = Keys[max].Time - Keys[min].Time - time;
+						time = Keys[min].Time + Keys[max].Time - time;
 					}
 					n = 0;
 					break;
@@ -79,7 +79,7 @@ namespace Dalmetec {
 				case Behavior.OSCILLATE:
 					time = Helper.Range(time, Keys[min].Time, Keys[max].Time, ref n);
 					if (n % 2 != 0) {
-						time = Keys[max].Time - Keys[min].Time - time;
+						time = Keys[min].Time + Keys[max].Time - time;
 					}
 					n = 0;
 					break;

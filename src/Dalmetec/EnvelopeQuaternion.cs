@@ -72,7 +72,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -87,7 +87,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -95,7 +95,7 @@ namespace Dalmetec {
             }
             int prevIndex = 0;
 
-            while (time > Keys[prevIndex + 1].Time) {
+            while (prevIndex + 1 < last && time > Keys[prevIndex + 1].Time) {
                 ++prevIndex;
             }
             int nextIndex = prevIndex + 1;

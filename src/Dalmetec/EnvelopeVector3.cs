@@ -56,7 +56,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -71,7 +71,7 @@ namespace Dalmetec {
                     case Behavior.OSCILLATE:
                         time = Helper.Range(time, Keys[first].Time, Keys[last].Time, ref count);
                         if (count % 2 != 0) {
-                            time = Keys[last].Time - Keys[first].Time - time;
+                            time = Keys[first].Time + Keys[last].Time - time;
                         }
                         count = 0;
                         break;
@@ -79,7 +79,7 @@ namespace Dalmetec {
             }
             int prevIndex = 0;
 
-            while (time > Keys[prevIndex + 1].Time) {
+            while (prevIndex + 1 < last && time > Keys[prevIndex + 1].Time) {
                 ++prevIndex;
             }
             int nextIndex = prevIndex + 1;

@@ -59,7 +59,8 @@ namespace Dalmetec {
 				// Time equals distance divided by average speed. Example: value 0 to 10, speed 0
 				// to 10 gives dTm 2. The same start and end speed summing to zero divides by zero.
 				dTm = dVal / (keys[i].Linear + dVel * 0.5f);
-				keys[i + 1] = new Key<float>(keys[i].Time + dTm, keys[i + 1].Value, keys[i + 1].Linear, dVel / (2 * dTm), keys[i +1].Cubic);
+				keys[i] = new Key<float>(keys[i].Time, keys[i].Value, keys[i].Linear, dVel / (2 * dTm), keys[i].Cubic);
+				keys[i + 1] = new Key<float>(keys[i].Time + dTm, keys[i + 1].Value, keys[i + 1].Linear, keys[i + 1].Quadratic, keys[i +1].Cubic);
 			}
 		}
 
