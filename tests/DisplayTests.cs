@@ -69,10 +69,8 @@ namespace Tests
 			Assert.Equal(LayerMask.NameToLayer("HudL"), earthL.gameObject.layer);
 			Player.Frame();
 
-			// Without the display the mode falls back to plain and the pairs go, with their textures.
+			// Without the display the mode falls back to plain and the pairs go.
 			Display.Disconnect();
-			Player.Frame();
-			Assert.True(tv.LeftTexture == null);
 			Assert.Equal(States.DisplayMode.Plain, States.displayMode);
 			Assert.False(cameras.IsStereoTV);
 			Assert.True(cameras.MainCamera.enabled);

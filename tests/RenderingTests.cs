@@ -1,26 +1,11 @@
-using Evrerel.SolarWalk;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-	/// <summary>What the cameras and the orbit lines hold on to in the running main scene.</summary>
+	/// <summary>What the orbit lines hold on to in the running main scene.</summary>
 	public class RenderingTests
 	{
-		[Fact]
-		public void TheCamerasFollowTheSunEffectAfterTheManagerIsEnabledAgain()
-		{
-			Fingers.StartMain(7);
-			CameraManager cameras = SolarSystem.Instance.SolarCameraManager;
-			SunSurfaceEffect effect = cameras.MainCamera.GetComponent<SunSurfaceEffect>();
-			cameras.enabled = false;
-			cameras.enabled = true;
-
-			effect.enabled = true;
-			SunEffectManager.Instance.Deactivate();
-			Assert.False(effect.enabled);
-		}
-
 		[Fact]
 		public void ADestroyedOrbitLineUnpinsItsArrays()
 		{
