@@ -216,12 +216,13 @@ public class DynamicLabel : Control
         }
         set
         {
-            // An empty or unmeasurable caption is set at once, and any running animation is left
-            // running.
+            // An empty or unmeasurable caption is set at once, and any running animation is
+            // dropped, so its queued text swap cannot bring the old caption back.
             if (GetCaptionWidth(value) == 0)
             {
                 Text = value;
                 targetText = value;
+                _animator = null;
                 return;
             }
             // When the label is inactive or has no width yet, the caption snaps into place because

@@ -327,7 +327,7 @@ public class OriginalSpinner : SpriteBase
     {
         // -1 means no limit; otherwise both speeds are clamped to the maximum speed converted to
         // slider units.
-        if (valueProvider.GetMaxSpeed() != -1)
+        if (valueProvider != null && valueProvider.GetMaxSpeed() != -1)
         {
             float num = Mathf.Abs(valueProvider.GetMaxSpeed() * _sliderScale);
             _sliderSpeed = Mathf.Clamp(_sliderSpeed, 0f - num, num);

@@ -57,6 +57,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 			AndroidJavaObject plugin = new AndroidJavaObject ("com.renranix.plugin.FullscreenPlugin");
 			if (plugin != null) {
 				plugin.Call ("SetFullscreen", true);
+				plugin.Dispose ();
 			}
 			if (Utils.autorotateActive)
 			{
@@ -775,7 +776,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 
 	void SetIsAnaglyphMode(bool value) {		
 		Evrerel.Analytics.LogEvent("Menu", "Settings", "Anaglyph");
-		Evrerel.Analytics.LogEvent("Anaglyph", "Sound", value.ToString());
+		Evrerel.Analytics.LogEvent("Settings", "Anaglyph", value.ToString());
 		Evrerel.SolarWalk.States.displayMode = value ? Evrerel.SolarWalk.States.DisplayMode.Anaglyph : Evrerel.SolarWalk.States.DisplayMode.Plain;
 	}
 

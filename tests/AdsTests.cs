@@ -85,6 +85,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnAdIdDroppedFromTheRulesIsNoLongerTriedAndTheKeptOneLoadsAgain()
+		{
+			Rules("""
+				[{ "adID": "Kept", "adUnits": [{ "type": "google", "value": "unit-1" }] },
+				{ "adID": "Dropped", "adUnits": [{ "type": "google", "value": "unit-2" }] }]
+				""");
+			InterstitialsController ads = new InterstitialsController(() => true);
+			InterstitialAd.TestFill = true;
+			Rules("""[{ "adID": "Kept", "adUnits": [{ "type": "google", "value": "unit-1" }] }]""");
+			ads.TryToShowInterstitial("Dropped");
+			Assert.Equal(0, Count("Ads analytics stand-in: event Ad / Try / Dropped"));
+			ads.TryToShowInterstitial("Kept");
+			Assert.Equal(1, Count("Ads analytics stand-in: event Ad / Show / Kept"));
+			ads.Destroy();
+		}
+
+		[Fact]
 		public void DelayInSecondsAndInPercentOfTheSession()
 		{
 			Rules("""[{ "adID": "Seconds", "adDelayInSeconds": 2 }, { "adID": "Percent", "adDelayInPercents": 0.25 }]""");

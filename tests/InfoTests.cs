@@ -140,6 +140,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheWebPageHidesWithItsSliderAndSectionsWithoutContentOrDataThrowNothing()
+		{
+			Start();
+			OpenInfo();
+			Tap("MenuWiki");
+			Tap("MenuWiki");
+			Assert.EndsWith("Web view stand-in: hidden", logs.Last(l => l.EndsWith(": shown") || l.EndsWith(": hidden")));
+
+			// Sections with no page of their own, and a table list that has no data yet.
+			View.OnButtonClick("MenuAtlas");
+			View.OnButtonClick("MenuMissions");
+			new GameObject("Table").AddComponent<TableList>();
+			Fingers.Wait(1);
+			NoExceptions();
+		}
+
+		[Fact]
 		public void InteriorCutAwayOpensAndClosesAndTheBodyTurnsByHand()
 		{
 			Start();

@@ -108,6 +108,14 @@ namespace Tests
 			Assert.True(SolarSystem.CurrentPlanet.IsStar);
 			Fingers.Wait(1);
 			Assert.Equal(label.Text, Caption());
+
+			// An empty caption set while a change still runs stays empty.
+			DynamicLabel caption = GameObject.Find("BottomDynamicButton").GetComponent<DynamicLabel>();
+			caption.Caption = "Mars";
+			Fingers.Wait(0.1f);
+			caption.Caption = string.Empty;
+			Fingers.Wait(2);
+			Assert.Equal(string.Empty, Caption());
 		}
 
 		/// <summary>The angle in degrees the camera has turned about the selected body since `from`.</summary>

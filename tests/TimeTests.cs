@@ -200,6 +200,20 @@ namespace Tests
 			Assert.Equal(0, tm.timePicker.GetSelectedMode());
 			Drag(-80);
 			Assert.Equal(365.25, tm.JD - Date, 6);
+			// Mode 4, the minute mode the getter gives, selects the minute field.
+			tm.timePicker.SetSelectedMode(4);
+			Assert.Equal("minute", tm.timePicker.SelectedMode);
+		}
+
+		[Fact]
+		public void ASpinnerWithoutAValueProviderKeepsItsSpeedAcrossAPause()
+		{
+			OriginalSpinner spinner = new GameObject("Spinner").AddComponent<OriginalSpinner>();
+			spinner.setJDPerSec(2, 10);
+			spinner.Pause();
+			Assert.Equal(0, spinner.getJDPerSec());
+			spinner.Resume();
+			Assert.Equal(2, spinner.getJDPerSec());
 		}
 
 		[Fact]

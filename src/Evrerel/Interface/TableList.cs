@@ -43,8 +43,8 @@ public class TableList : ListControl {
     public override void Update() {
         base.Update();
         // The table is rebuilt every frame, so needsReload is set again each frame and OnLayout
-        // resets content every time it runs.
-        UpdateTable();
+        // resets content every time it runs. Nothing is built before the data setter has run.
+        if (null != _allKeys) UpdateTable();
     }
 
     public override void OnLayout() {

@@ -59,9 +59,9 @@ namespace Evrerel.Service
 
             // Clearing first ensures a failed fetch leaves Rules null, and not the previous list.
             this.Rules = null;
-            this.Rules = RemoteConfig.Instance.GetValue<List<object>>("ads_config_json");
+            var rules = RemoteConfig.Instance.GetValue<List<object>>("ads_config_json");
 
-            if (this.Rules == null)
+            if (rules == null)
             {
                 PrintError("LoadAds", "Can't parse file");
                 return;
@@ -73,7 +73,7 @@ namespace Evrerel.Service
                 // added before it.
                 ads.Clear();
 
-                var lst = this.Rules as List<object>;
+                var lst = rules as List<object>;
                 if (lst == null)
                 {
                     this.PrintError("LoadAds", "Can't find AdBlocks");
@@ -120,6 +120,11 @@ namespace Evrerel.Service
             {
                 this.PrintError("LoadAds", e.Message);
                 return;
+            }
+            finally
+            {
+                // Set once the blocks are rebuilt, so OnRulesUpdated listeners see the new ones.
+                this.Rules = rules;
             }
 
 

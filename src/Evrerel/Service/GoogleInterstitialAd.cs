@@ -44,11 +44,15 @@ namespace Evrerel.Service
         }
 
         /// <summary>
-        /// Builds a fresh native ad with its handlers. The old instance is replaced without being
-        /// destroyed or unsubscribed.
+        /// Builds a fresh native ad with its handlers. The old instance is destroyed first, so it
+        /// fires no more events.
         /// </summary>
         private void Create()
         {
+            if (ad != null)
+            {
+                ad.Destroy();
+            }
             isRequested = false;
             ad = new InterstitialAd(AdUnit);
             ad.OnAdClosed += AdClosed;

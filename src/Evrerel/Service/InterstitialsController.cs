@@ -167,19 +167,21 @@ namespace Evrerel.Service
             }
 
             // look for differences
-            var hasChanges = dict.Any(x => !adInfos.ContainsKey(x.Key) || !adInfos[x.Key].Equals(x.Value));
+            var hasChanges = dict.Count != adInfos.Count || dict.Any(x => !adInfos.ContainsKey(x.Key) || !adInfos[x.Key].Equals(x.Value));
             if (hasChanges)
             {
                 Debug.Log("Ads: Interstital controller [New AdInfos were found]");
 
-                // Every waterfall is rebuilt even if only one entry changed. Ad objects stay
-                // cached in adUnitToAd and are shared again.
+                // Every waterfall is rebuilt even if only one entry changed. Destroying a
+                // waterfall destroys its ad objects, so the cache is emptied and they are made
+                // anew.
                 foreach (var win in interstitials.Values)
                 {
                     win.Destroy();
                 }
 
                 interstitials.Clear();
+                adUnitToAd.Clear();
 
                 adInfos = dict;
 
@@ -306,8 +308,8 @@ namespace Evrerel.Service
                     break;
             }
 
-            // Unsupported types are cached as null, so their warnings are logged once per unit;
-            // CreateWaterfall skips the nulls.
+            // Unsupported types are cached as null, so their warnings are logged once per unit
+            // until the rules change; CreateWaterfall skips the nulls.
             adUnitToAd.Add(adUnit, ad);
 
             return ad;
@@ -371,6 +373,11 @@ namespace Evrerel.Service
                 this.adCenter.OnRulesUpdated -= LoadInfos;
 
                 this.adCenter.Destroy();
+            }
+
+            foreach (var win in interstitials.Values)
+            {
+                win.Destroy();
             }
         }
 

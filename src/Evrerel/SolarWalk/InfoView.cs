@@ -361,19 +361,18 @@ namespace Evrerel.SolarWalk
 			base.Update();
 			
 			
-			// Web views are hidden when the slider is hidden or closed. The loop below then sets
-			// visibility again from the active state and the big gallery, so the second loop wins
-			// in the same frame.
+			// Web views are hidden when the slider is hidden or closed. Otherwise the loop below
+			// sets visibility from the active state and the big gallery.
 			if (sliderState == SliderState.HIDDEN || sliderState == SliderState.CLOSED) {
 				foreach (Evrerel.Interface.WebView wv in webViewList) {
 					wv.SetVisibility(false);
 				}
-			}
-			
-			foreach (Evrerel.Interface.WebView wv in webViewList) {
-				// Only the web view whose object is active is shown, and none while the big
-				// gallery is open. This keeps the web view from drawing over it.
-				wv.SetVisibility(wv.gameObject.activeInHierarchy && (bigGalleryView != null && !bigGalleryView.gameObject.activeInHierarchy));
+			} else {
+				foreach (Evrerel.Interface.WebView wv in webViewList) {
+					// Only the web view whose object is active is shown, and none while the big
+					// gallery is open. This keeps the web view from drawing over it.
+					wv.SetVisibility(wv.gameObject.activeInHierarchy && (bigGalleryView != null && !bigGalleryView.gameObject.activeInHierarchy));
+				}
 			}
 			
 			foreach (Transform child in menuScrollView.transform) 
@@ -1217,7 +1216,7 @@ namespace Evrerel.SolarWalk
 				if (btnName == "MenuWiki" && !wikiLoaded) {
 					PrepareWebView(webWiki, "MenuWiki");
 				}
-				activeSliderGameObject = webView.gameObject;
+				activeSliderGameObject = webView != null ? webView.gameObject : null;
 				shouldOpenSlider = true;
 			}
 			
