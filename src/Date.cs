@@ -10,8 +10,7 @@ public class Date
     /// Rounds toward negative infinity, unlike a plain cast: INT(2.7) is 2, INT(-2.3) is -3.
     /// </summary>
     public static int INT(double value) {
-        if (value >= 0.0) return (int)value;
-        return (int)(value - 1.0);
+        return (int)Math.Floor(value);
     }
     
     /// <summary>

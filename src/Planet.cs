@@ -365,7 +365,8 @@ public class Planet : MonoBehaviour, IInfoObject
         }
 
         // The right-eye copy is taken before the shader swap. It keeps every property and then
-        // gets its own _R shader.
+        // gets its own _R shader. The copy it replaces is destroyed.
+        Destroy(MainMaterialRight);
         MainMaterialRight = new Material(MainMaterial);
 
         // Anaglyph shaders exist as name + "_L" and name + "_R" pairs. Shader.Find returns null if
@@ -633,8 +634,9 @@ public class Planet : MonoBehaviour, IInfoObject
         _needTexture[i] = false;
 
         // The reference to the previously shown texture is released only once the new one is in
-        // place, and only for textures obtained through the manager.
-        if (isNative && _currentTextureName[i] != null && _currentTextureIndex[i] != -1)
+        // place, and only for textures obtained through the manager (a bundled one has no name),
+        // whichever way the new one came.
+        if (_currentTextureName[i] != null && _currentTextureIndex[i] != -1)
         {
             tManager.RemoveRef(_currentTextureName[i], TextureDesiredSizes[_currentTextureIndex[i]]);
         }
@@ -671,6 +673,7 @@ public class Planet : MonoBehaviour, IInfoObject
             {
                 SetMaterial(s, false);
             }
+            _blurIndexChanged = false;
         }
 
         var p = PlanetScreenSize * Mathf.Min(Screen.height, Screen.width);
@@ -1258,6 +1261,7 @@ public class Planet : MonoBehaviour, IInfoObject
                 for (var i = 0; i != _ringsMaterial.Length; i++)
                 {
                     _ringsMaterial[i].shader = _ringsShader;
+                    Destroy(_ringsMaterialRight[i]);
                 }
 
                 _ringsRenderer.material = _ringsMaterial[_ringsMaterialIndex];
@@ -1268,6 +1272,7 @@ public class Planet : MonoBehaviour, IInfoObject
             {
                 _atmosphereTransformRight.gameObject.SetActive(false);
                 Destroy(_atmosphereTransformRight.gameObject);
+                Destroy(_atmosphereMaterialRight);
                 _atmosphereTransformRight = null;
 
                 _atmosphereMaterial.shader = _atmosphereShader;

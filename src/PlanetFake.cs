@@ -167,6 +167,8 @@ public class PlanetFake : MonoBehaviour
 				surfaceMaterial.SetTexture("_" + _textureString[i] + "Tex", null);
 			}
 		}
+		// The material was made for this planet in Start.
+		Destroy(surfaceMaterial);
 	}
 
 	~PlanetFake()
@@ -278,18 +280,22 @@ public class PlanetFake : MonoBehaviour
 			// The inner and outer glow use nearly equal radii (0.925 and 0.92) with the same 0.4
 			// shift; only glow 2 is spun.
 			PlaceObjectBeforeCam(radius * relativeInnerRadius, radius * 0.4f, cameraPosition, cameraDistance, _glow1Transform);
-			PlaceObjectBeforeCam(radius * relativeOuterRadius, radius * 0.4f, cameraPosition, cameraDistance, _glow2Transform);
+			if (_glow2Transform) {
+				PlaceObjectBeforeCam(radius * relativeOuterRadius, radius * 0.4f, cameraPosition, cameraDistance, _glow2Transform);
 
-			// A sine-driven step, so glow 2 rocks back and forth rather than spinning steadily.
-			float rotateSpeed = Mathf.Sin(elapsedTime) * 0.002f;
-			_glow2Transform.rotation *= Quaternion.AngleAxis(360.0f * rotateSpeed, Vector3.up);
+				// A sine-driven step, so glow 2 rocks back and forth rather than spinning steadily.
+				float rotateSpeed = Mathf.Sin(elapsedTime) * 0.002f;
+				_glow2Transform.rotation *= Quaternion.AngleAxis(360.0f * rotateSpeed, Vector3.up);
+			}
 
 			float _glowIntensity = Mathf.Clamp(p, 0.5f, 1.0f);
 			Color tempColor = PlanetColor * 0.9f;
 			tempColor.a = _glowIntensity + Mathf.PingPong(elapsedTime / 3.0f, 0.2f);
 			_glow1Transform.gameObject.GetComponent<Renderer>().sharedMaterial.color = tempColor;
-			tempColor.a = _glowIntensity + 0.2f;
-			_glow2Transform.gameObject.GetComponent<Renderer>().sharedMaterial.color = tempColor;
+			if (_glow2Transform) {
+				tempColor.a = _glowIntensity + 0.2f;
+				_glow2Transform.gameObject.GetComponent<Renderer>().sharedMaterial.color = tempColor;
+			}
 		}
 
 		// active protos

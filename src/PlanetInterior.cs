@@ -38,7 +38,8 @@ public class PlanetInterior
 			
 			// The prefab path uses the raw planet name, while the child lookups below use the
 			// capitalized name.
-			_interior = (GameObject)Object.Instantiate(Resources.Load("PlanetSection/" + ownerPlanet.name + "/dissection"));
+			Object dissection = Resources.Load("PlanetSection/" + ownerPlanet.name + "/dissection");
+			_interior = dissection == null ? null : (GameObject)Object.Instantiate(dissection);
 			if (_interior == null)
 				return;			
 			_interiorTransform = _interior.transform;			
@@ -50,7 +51,7 @@ public class PlanetInterior
 			_interiorOuter = _interior.transform.Find(textureBaseName).gameObject;
 			_interiorOuterSector = _interior.transform.Find(textureBaseName + "_Outer_Sector").gameObject;
 
-			Material[] outerMaterials = _interiorOuter.GetComponent<Renderer>().materials;
+			Material[] outerMaterials = _interiorOuter.GetComponent<Renderer>().sharedMaterials;
 			for (int i = 0; i < outerMaterials.Length; ++i) {
 				if (outerMaterials[i].name.Contains("Outer")) {
 					_interiorOuterMaterialIndex = i;
@@ -60,8 +61,9 @@ public class PlanetInterior
 			// Assumes some material name contains "Outer". Otherwise the index stays -1 and
 			// indexing throws.
 			outerMaterials[_interiorOuterMaterialIndex] = ownerPlanet.MainMaterial;
-			// Renderer.materials returns a copy, so the edited array must be assigned back.
-			_interiorOuter.GetComponent<Renderer>().materials = outerMaterials;
+			// The shared materials are used, so no copies are made to leak; the array returned is a
+			// copy, so the edited one must be assigned back.
+			_interiorOuter.GetComponent<Renderer>().sharedMaterials = outerMaterials;
 			_interiorOuterSector.GetComponent<Renderer>().material = ownerPlanet.MainMaterial;
 
 			_interiorAnimation = _interior.GetComponent<Animation>();

@@ -339,6 +339,7 @@ public class PlanetLoader
             hst2.Init(SolarSystem.Instance.earth, "sat27424",
                         new ArtificialSatelliteObjectMath(hst2Orbit), 0.00047088369172814315,
                         ToColor(115, 184, 245), ToColor(11, 67, 117), 40, 40, true);
+            hst2Orbit.getTLEStrings(ref hst2.tle1, ref hst2.tle2);
             hst2.minCameraDistanceToPlanet = 5f;
             hst2.maxJDPerSecond = 0.005f;
         }
@@ -576,7 +577,7 @@ public class PlanetLoader
             // loading.
             var localStarInfos = new List<StarInfo>(totalStarCount);
 
-            var nfi = CultureInfo.CurrentCulture.NumberFormat;
+            var nfi = CultureInfo.InvariantCulture.NumberFormat;
             for (int i = 0; i < totalStarCount; i++)
             {
                 // Each record takes two lines. The first is read and ignored so the reader stays
@@ -588,8 +589,8 @@ public class PlanetLoader
                 // because ReadLine returned null.
                 var str = sr.ReadLine().Split(' ');
                 var pos = new Vector3();
-                // Numbers are parsed with the current culture's number format, so the decimal
-                // separator in the file must match it.
+                // The file writes its numbers with a point for the decimal separator, whatever the
+                // device's locale, so they are parsed with the invariant number format.
                 pos.x = Convert.ToSingle(str[0], nfi);
                 pos.y = Convert.ToSingle(str[1], nfi);
                 pos.z = Convert.ToSingle(str[2], nfi);

@@ -52,6 +52,7 @@ public class PlanetTrajectory
 
     // Flags for building orbit 
     private bool _hasUniformOrbit = true;
+    private bool _simpleOrbit = true;
     private int _bufferLength = 800;
 
     /// <summary>
@@ -79,7 +80,7 @@ public class PlanetTrajectory
     public PlanetTrajectory(string name, IBodyMath t, bool simpleOrbit)
     {
         _objectName = name;
-        _hasUniformOrbit = simpleOrbit;
+        _simpleOrbit = _hasUniformOrbit = simpleOrbit;
         if (_hasUniformOrbit)
         {
             SEGMENTS = 256;
@@ -101,6 +102,16 @@ public class PlanetTrajectory
 
     public void SetBodyMath(IBodyMath t)
     {
+        // The single point that CalculateOrbitSimple left for a stationary body gives way to the
+        // mode the trajectory was made with (the detailed mode sizes its buffer on its first call).
+        if (SEGMENTS == 0)
+        {
+            _hasUniformOrbit = _simpleOrbit;
+            SEGMENTS = 256;
+            _bufferLength = SEGMENTS * 3 + 32;
+            _orbitData = new Vector3[_bufferLength];
+            _orbitAlphaInvDir = 0;
+        }
         ObjectMath = t;
         Recalculate();
     }

@@ -77,8 +77,8 @@ public static class PlanetUtils
 
     /// <summary>
     /// Tries blur levels from blurIndex down to 0 and returns the first platform file path found,
-    /// without its extension. Each miss also tries a bundled resource, whose result is left in
-    /// resourceTexture.
+    /// without its extension. Each miss also tries a bundled resource; the first one found ends the
+    /// search with a null path and the texture in resourceTexture.
     /// </summary>
     public static string GetTextureName(string TextureBaseName, string textureKind, int blurIndex, out Texture2D resourceTexture)
     {
@@ -118,6 +118,8 @@ public static class PlanetUtils
                 return texname;
             
             resourceTexture = (Texture2D)Resources.Load("PlanetTextures/" + tex);
+            if (resourceTexture != null)
+                return null;
         }
         return null;
     }

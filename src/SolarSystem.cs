@@ -289,7 +289,7 @@ public class SolarSystem : Control {
 			star.ShaderString = FeaturesAvailability.UseHighPerformanceStars ? "Surface/Stars" : "Surface/StarsLo";
 			star.ShaderStringFor3DAnaglyph = "Surface/StarsLo";
 
-			ColorByte colorByte = new ColorByte(1f, 0f, 0f, 1f);
+			ColorByte colorByte = pointsManager.starsPointsData.Colors[i];
 			Color color = new Color(colorByte.r / 255f, colorByte.g / 255f, colorByte.b / 255f);
 
 			star.Init(sun, starInfo.Name, new StarBodyMath(starInfo.Position), starInfo.Radius * 109f, color, color, 1f, 1f, true, null);

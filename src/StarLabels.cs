@@ -203,7 +203,7 @@ public class StarLabels : MonoBehaviour {
 			skipCreateNewSortedList = _lastZoomTime > 0 && Time.time - _lastZoomTime < timeForAnimation;
 		}
 
-		var notSelectedLabelColor1 = _starLabels[_notSelectedStarIndex].shColor;
+		var notSelectedLabelColor1 = NumLabels > 1 ? _starLabels[_notSelectedStarIndex].shColor : selectedLabelColor;
 
 		// sphere of influence
 		for(int i = 0; skipCreateNewSortedList && i < _sortedStars.Count; ++i) {
@@ -235,7 +235,7 @@ public class StarLabels : MonoBehaviour {
 				{
 					int index2 = selectedStarIndex;
 					delta = _starInfos[index1].Position - _starInfos[index2].Position;
-					perp = (_starInfos[index1].Position + _starInfos[index1].Position) / 2.0f - _starInfos[selectedStarIndex].Position;
+					perp = (_starInfos[index1].Position + _starInfos[index2].Position) / 2.0f - _starInfos[selectedStarIndex].Position;
 					float starDist = delta.magnitude;
 					float mag2 = perp.magnitude;
 					if((starDist / mag) < visibilityRadius || (mag / mag2) < visibilityRadius) {

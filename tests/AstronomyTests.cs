@@ -53,6 +53,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ATrajectoryGivenAMovingBodyAfterAStillOneDrawsItsOrbit()
+        {
+            double jd = JD(2025, 1, 1, 0);
+            foreach (bool uniform in new[] { true, false })
+            {
+                var trajectory = new PlanetTrajectory("mars", new StarBodyMath(Vector3.one), uniform);
+                trajectory.CalculateOrbitData(jd);
+                trajectory.SetBodyMath(PrimaryPlanets.mars);
+                trajectory.CalculateOrbitData(jd);
+                Evrerel.MathLib.Vector3D now = trajectory.GetSplinedPosition(jd);
+                Assert.True((trajectory.NearestOrbitPoint - now).magnitude < 1e-5 * now.magnitude, "uniform " + uniform);
+            }
+        }
+
+        [Fact]
         public void HalleyPassesPerihelionAt0Point586AUIn1986()
         {
             var halley = new PlanetTrajectory("1P_Halley", Comets.Halley, false);

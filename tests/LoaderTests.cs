@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -59,6 +63,29 @@ namespace Tests
 			RunApplication.Step();
 			Assert.False(RunApplication.IsActive());
 			Assert.False(GameObject.Find("/LoadingCamera") != null && GameObject.Find("/LoadingCamera").activeSelf);
+		}
+
+		[Fact]
+		public void TheStarFileReadsAlikeUnderACommaDecimalLocale()
+		{
+			MethodInfo load = typeof(PlanetLoader).GetMethod("LoadStarInfos", BindingFlags.NonPublic | BindingFlags.Static);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			try
+			{
+				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+				var expected = (List<StarInfo>)load.Invoke(null, null);
+				CultureInfo.CurrentCulture = comma;
+				var stars = (List<StarInfo>)load.Invoke(null, null);
+				Assert.Equal(1f, stars[0].Radius);
+				Assert.Equal(expected.Select(s => (s.Position, s.Radius)), stars.Select(s => (s.Position, s.Radius)));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }
