@@ -73,12 +73,12 @@ public class GroundFromSpace : MonoBehaviour
         thisRenderer.sharedMaterial.SetFloat("_OuterRadius2", outerRadius2);
         thisRenderer.sharedMaterial.SetFloat("_InnerRadius", innerRadius);
         // The alpha channel uses 0.5 in place of a wavelength term.
-        thisRenderer.sharedMaterial.SetColor("_InvWaveLengthESun", (Vector4)new Vector4(
+        thisRenderer.sharedMaterial.SetColor("_InvWaveLengthESun", new Vector4(
             pow(waveLength[0], 4) * KrESun + KmESun,
             pow(waveLength[1], 4) * KrESun + KmESun,
             pow(waveLength[2], 4) * KrESun + KmESun,
             0.5f * KrESun + KmESun));
-        thisRenderer.sharedMaterial.SetColor("_InvWaveLength4PI", (Vector4)new Vector4(
+        thisRenderer.sharedMaterial.SetColor("_InvWaveLength4PI", new Vector4(
             pow(waveLength[0], 4) * Kr4PI + Km4PI,
             pow(waveLength[1], 4) * Kr4PI + Km4PI,
             pow(waveLength[2], 4) * Kr4PI + Km4PI,
