@@ -74,14 +74,14 @@ public class GroundFromSpace : MonoBehaviour
         thisRenderer.sharedMaterial.SetFloat("_InnerRadius", innerRadius);
         // The alpha channel uses 0.5 in place of a wavelength term.
         thisRenderer.sharedMaterial.SetColor("_InvWaveLengthESun", new Vector4(
-            pow(waveLength[0], 4) * KrESun + KmESun,
-            pow(waveLength[1], 4) * KrESun + KmESun,
-            pow(waveLength[2], 4) * KrESun + KmESun,
+            inversePow(waveLength[0], 4) * KrESun + KmESun,
+            inversePow(waveLength[1], 4) * KrESun + KmESun,
+            inversePow(waveLength[2], 4) * KrESun + KmESun,
             0.5f * KrESun + KmESun));
         thisRenderer.sharedMaterial.SetColor("_InvWaveLength4PI", new Vector4(
-            pow(waveLength[0], 4) * Kr4PI + Km4PI,
-            pow(waveLength[1], 4) * Kr4PI + Km4PI,
-            pow(waveLength[2], 4) * Kr4PI + Km4PI,
+            inversePow(waveLength[0], 4) * Kr4PI + Km4PI,
+            inversePow(waveLength[1], 4) * Kr4PI + Km4PI,
+            inversePow(waveLength[2], 4) * Kr4PI + Km4PI,
             0.5f * Kr4PI + Km4PI));
         thisRenderer.sharedMaterial.SetFloat("_Scale", scale);
         thisRenderer.sharedMaterial.SetFloat("_ScaleDepth", scaleDepth);
@@ -93,7 +93,7 @@ public class GroundFromSpace : MonoBehaviour
     /// Returns the reciprocal of f to the power p, so each channel becomes 1/λ⁴. For example, 0.65
     /// gives 1/0.1785 ≈ 5.60. A zero channel gives infinity.
     /// </summary>
-    float pow(float f, int p)
+    float inversePow(float f, int p)
     {
         return 1f / Mathf.Pow(f, p);
     }
