@@ -85,31 +85,31 @@ namespace Platform
 		{
 			// The array is pinned only for the duration of this call. index selects which point's
 			// element is replaced.
-			GCHandle verteces = GCHandle.Alloc(colors, GCHandleType.Pinned);
-			IntPtr verticesPtr = verteces.AddrOfPinnedObject();
+			GCHandle colorsHandle = GCHandle.Alloc(colors, GCHandleType.Pinned);
+			IntPtr colorsPtr = colorsHandle.AddrOfPinnedObject();
 			
 			try
 			{
-				_impl.UpdatePointColor(arrays, index, verticesPtr);
+				_impl.UpdatePointColor(arrays, index, colorsPtr);
 			}
 			finally
 			{
-				verteces.Free();
+				colorsHandle.Free();
 			}
 		}
 
 		public static void UpdatePointPosition(PointRendererArrays arrays, int index, float[] positions)
 		{
-			GCHandle verteces = GCHandle.Alloc(positions, GCHandleType.Pinned);
-			IntPtr verticesPtr = verteces.AddrOfPinnedObject();
+			GCHandle positionsHandle = GCHandle.Alloc(positions, GCHandleType.Pinned);
+			IntPtr positionsPtr = positionsHandle.AddrOfPinnedObject();
 			
 			try
 			{
-				_impl.UpdatePointPosition(arrays, index, verticesPtr);
+				_impl.UpdatePointPosition(arrays, index, positionsPtr);
 			}
 			finally
 			{
-				verteces.Free();
+				positionsHandle.Free();
 			}
 		}
 	}
