@@ -31,36 +31,36 @@ public class Protuberance : MonoBehaviour {
     /// Shared by every instance and loaded once by whichever Start runs first, so Activate must not
     /// run before some instance has started.
     /// </summary>
-    static Material m1, m2;  
+    static Material spinningMaterial, staticMaterial;  
 		
 	public void Activate(Color color, Transform parent) {
 				
 		this.angleStart = SolarSystem.rnd.RandomNumber(0f, 360f);
 		angleSpeed = SolarSystem.rnd.RandomNumber(0f, 1f);		
-		// About 40% of activations are static prominences, which use m2 and only grow and fade;
-		// the rest spin and use m1.
+		// About 40% of activations are static prominences, which use staticMaterial and only grow
+		// and fade; the rest spin and use spinningMaterial.
 		if (angleSpeed <= 0.4f) {
 		    angleSpeed = 0f;
             // Touching .material gives a per-renderer instance whose name begins with the asset's
             // name, so the prefix test spots a swap; the old instance is destroyed so it doesn't
             // leak.
-            if (!spMainRenderer.material.name.StartsWith(m2.name))
+            if (!spMainRenderer.material.name.StartsWith(staticMaterial.name))
             {
                 DestroyImmediate(spMainRenderer.material);
                 DestroyImmediate(spAnaglyphRenderer.material);
-                spMainRenderer.material = m2;
-                spAnaglyphRenderer.material = m2;
+                spMainRenderer.material = staticMaterial;
+                spAnaglyphRenderer.material = staticMaterial;
             }
 
 		    targetScale = SolarSystem.rnd.RandomNumber(0.001f, 0.003f);
 		}
 		else {
-            if (!spMainRenderer.material.name.StartsWith(m1.name))
+            if (!spMainRenderer.material.name.StartsWith(spinningMaterial.name))
             {
                 DestroyImmediate(spMainRenderer.material);
                 DestroyImmediate(spAnaglyphRenderer.material);
-                spMainRenderer.material = m1;
-                spAnaglyphRenderer.material = m1;
+                spMainRenderer.material = spinningMaterial;
+                spAnaglyphRenderer.material = spinningMaterial;
 		    }
 			// Maps the 0.4..1 roll onto 100..106 degrees, turned over the whole lifetime.
 			angleSpeed = 100 + (angleSpeed - 0.4f) * 10;
@@ -116,9 +116,9 @@ public class Protuberance : MonoBehaviour {
 	}
 
 	void Start () {
-	    if (m1 == null) {
-            m1 = (Material)Resources.Load("Materials/Protuberance1", typeof(Material));
-            m2 = (Material)Resources.Load("Materials/Protuberance2", typeof(Material));
+	    if (spinningMaterial == null) {
+            spinningMaterial = (Material)Resources.Load("Materials/Protuberance1", typeof(Material));
+            staticMaterial = (Material)Resources.Load("Materials/Protuberance2", typeof(Material));
         }
 		
 		gameObject.SetActive(false);
