@@ -468,19 +468,19 @@ public class CameraManager : BaseCameraManager
 		sideCamera.clearFlags = isLeftSide ? CameraClearFlags.Nothing : CameraClearFlags.Depth;
 		// Each eye sees only its own layer, 20 or 21.
 		sideCamera.cullingMask = 1 << (isLeftSide ? 20 : 21);
-		var glLinesShader = sideCamera.gameObject.AddComponent<GLLineRenderer>();
+		var glLineRenderer = sideCamera.gameObject.AddComponent<GLLineRenderer>();
 		// The line shader per eye is looked up by name suffix L or R.
-		glLinesShader.material = new Material (Shader.Find ("GLLine_" + (isLeftSide ? "L" : "R")));
+		glLineRenderer.material = new Material (Shader.Find ("GLLine_" + (isLeftSide ? "L" : "R")));
 
 
 		//create list with anaglyph GLLines data based on Main Camera GLLines data
-		glLinesShader.Lines.AddRange (MainCamera.GetComponent<GLLineRenderer>().Lines);
+		glLineRenderer.Lines.AddRange (MainCamera.GetComponent<GLLineRenderer>().Lines);
 
 		//attach GLPointRenderer to the left camera only
 		if (isLeftSide) 
 		{
-			var glPointsShader = sideCamera.gameObject.AddComponent<GLPointRenderer>();
-			glPointsShader.ListPointsData.AddRange (MainCamera.GetComponent<GLPointRenderer>().ListPointsData);
+			var glPointRenderer = sideCamera.gameObject.AddComponent<GLPointRenderer>();
+			glPointRenderer.ListPointsData.AddRange (MainCamera.GetComponent<GLPointRenderer>().ListPointsData);
 		}
 
 		//correct camera settings to render texture instead of screen
