@@ -711,20 +711,20 @@ public class CameraManager : BaseCameraManager
 		}
 	}
 
-	private void SetSurfaceEffectParams(Transform sunTransfrom, Color sunColor, 
+	private void SetSurfaceEffectParams(Transform sunTransform, Color sunColor, 
 	                                    Color glowTint, bool blur)
 	{
 		if (Main.IsStereo) 
 		{
 			var effectL = Main.Left.gameObject.GetComponent<SunSurfaceEffect>();
 			var effectR = Main.Right.gameObject.GetComponent<SunSurfaceEffect>();
-			SunEffectManager.SetSurfaceEffectParams(effectL, sunTransfrom, sunColor, glowTint, blur);
-			SunEffectManager.SetSurfaceEffectParams(effectR, sunTransfrom, sunColor, glowTint, blur);
+			SunEffectManager.SetSurfaceEffectParams(effectL, sunTransform, sunColor, glowTint, blur);
+			SunEffectManager.SetSurfaceEffectParams(effectR, sunTransform, sunColor, glowTint, blur);
 		}
 		else
 		{
 			var effect = MainCamera.gameObject.GetComponent<SunSurfaceEffect>();
-			SunEffectManager.SetSurfaceEffectParams(effect, sunTransfrom, sunColor, glowTint, blur);	
+			SunEffectManager.SetSurfaceEffectParams(effect, sunTransform, sunColor, glowTint, blur);	
 		}
 	}
 
