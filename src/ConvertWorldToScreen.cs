@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ConvertWorldToScreen
 {
-   private Matrix4x4 res; 
+   private Matrix4x4 worldToClip; 
    private float ac;
    private float bc;
    private float far;
@@ -22,7 +22,7 @@ public class ConvertWorldToScreen
       Matrix4x4 Pm = _projectionCamera.projectionMatrix;
       // Combined projection and view matrix, used so each point needs only one multiply. Call
       // Calculate again whenever either camera moves or changes.
-      res = Pm * W2Cm;
+      worldToClip = Pm * W2Cm;
       near = _orthographicCamera.nearClipPlane;
       far = _orthographicCamera.farClipPlane;
       // ac and bc map normalised depth in the range -1 to 1 onto the orthographic camera's
@@ -35,7 +35,7 @@ public class ConvertWorldToScreen
    {
 	   var viewportPoint = _projectionCamera.WorldToViewportPoint(worldPosition);
 	   
-      Vector3 tempo = res.MultiplyPoint(worldPosition);
+      Vector3 tempo = worldToClip.MultiplyPoint(worldPosition);
       // Scales clip x and y from -1..1 to pixels measured from the screen centre.
       tempo.x = tempo.x * 0.5f * _orthographicCamera.pixelWidth;
       tempo.y = tempo.y * 0.5f *_orthographicCamera.pixelHeight;
