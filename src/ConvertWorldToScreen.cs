@@ -35,22 +35,22 @@ public class ConvertWorldToScreen
    {
 	   var viewportPoint = _projectionCamera.WorldToViewportPoint(worldPosition);
 	   
-      Vector3 tempo = worldToClip.MultiplyPoint(worldPosition);
+      Vector3 screenPoint = worldToClip.MultiplyPoint(worldPosition);
       // Scales clip x and y from -1..1 to pixels measured from the screen centre.
-      tempo.x = tempo.x * 0.5f * _orthographicCamera.pixelWidth;
-      tempo.y = tempo.y * 0.5f *_orthographicCamera.pixelHeight;
+      screenPoint.x = screenPoint.x * 0.5f * _orthographicCamera.pixelWidth;
+      screenPoint.y = screenPoint.y * 0.5f *_orthographicCamera.pixelHeight;
 	   // A point behind the projection camera gets z of -1 so callers can reject it.
 	   if (viewportPoint.z < 0)
-		   tempo.z = -1;
+		   screenPoint.z = -1;
 	   else {
-		   tempo.z = ac * tempo.z + bc;
+		   screenPoint.z = ac * screenPoint.z + bc;
 		   
 		   var maxDist = far - near;
 		   // Depth is capped at far minus near.
-		   if (tempo.z > maxDist)
-			   tempo.z = maxDist;
+		   if (screenPoint.z > maxDist)
+			   screenPoint.z = maxDist;
 	   }
 
-      return tempo;
+      return screenPoint;
    }
 }
