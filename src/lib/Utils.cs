@@ -20,7 +20,7 @@ namespace lib
                 float max = Math.Max(Screen.width, Screen.height);
                 float min = Math.Min(Screen.width, Screen.height);
                 float par = max / min;
-                // A ratio of 1.6 is above (1.51 + 1.79) / 2 = 1.65? No, so it gives 1.
+                // A ratio of 1.6 is below (1.51 + 1.79) / 2 = 1.65, so it gives 1.
                 var proportions = new double[] { 1.3291139240506329, 1.5106382978723405, 1.7872340425531914 };
                 if (par < (proportions[0] + proportions[1]) / 2.0) {
                     return 0;
