@@ -20,7 +20,7 @@ namespace Platform
 		void ExitApplication();
 		Vector2 GetWindowResolution();
 		bool MouseOnWindowHeader();
-		bool Miniaturaizing();
+		bool Miniaturizing();
 		void LogMessage(string str);
 		}
 		
@@ -76,7 +76,7 @@ namespace Platform
 			return new Vector2(frame.size.x, frame.size.y);
 		}
 		
-		public virtual bool Miniaturaizing()
+		public virtual bool Miniaturizing()
 		{
 			return __isMiniaturazing();
 		}
@@ -236,7 +236,7 @@ namespace Platform
 			return false;
 		}
 
-		public virtual bool Miniaturaizing()
+		public virtual bool Miniaturizing()
 		{
 			return false;
 		}
@@ -297,7 +297,7 @@ namespace Platform
 		
 		public static bool Miniaturizing()
 		{
-			return _impl.Miniaturaizing();
+			return _impl.Miniaturizing();
 		}
 
 		public static void LogMessage(string str)
