@@ -229,11 +229,11 @@ public class CamerasEffectsManager : MonoBehaviour
                 rttex.DiscardContents(true, false);
 
                 Rect originalRect = cam.pixelRect;
-                Rect originaRealRect = cam.rect;
+                Rect originalViewportRect = cam.rect;
                 cam.rect = new Rect(0, 0, 1, 1);
                 cam.targetTexture = rttex;
                 cam.Render();
-                cam.rect = originaRealRect;
+                cam.rect = originalViewportRect;
                 cam.targetTexture = null;
 
                 Graphics.SetRenderTarget(rt.colorBuffer, rt.depthBuffer);
@@ -310,11 +310,11 @@ public class CamerasEffectsManager : MonoBehaviour
                 rttex.DiscardContents();
 
                 Rect originalRect = cam.pixelRect;
-                Rect originaRealRect = cam.rect;
+                Rect originalViewportRect = cam.rect;
                 cam.rect = new Rect(0, 0, 1, 1);
                 cam.targetTexture = rttex;
                 cam.Render();
-                cam.rect = originaRealRect;
+                cam.rect = originalViewportRect;
                 cam.targetTexture = null;
 
                 Graphics.SetRenderTarget(rtLDR.colorBuffer, rtHDR.depthBuffer);
