@@ -222,9 +222,7 @@ public static class ExternalScreenManager
             stretch = imageWidth / deviceCamera.pixelWidth;
         }
 
-        Vector2 result = new Vector2((v.x + deltaX) * stretch, (v.y + deltaY) * stretch);
-
-        return result;
+        return new Vector2((v.x + deltaX) * stretch, (v.y + deltaY) * stretch);
     }
 
     /// <summary>
@@ -250,9 +248,7 @@ public static class ExternalScreenManager
             normalizedY = (0.5f - (imageAspect) / deviceCamera.aspect) / 2f / 2f;
         }
 
-        Vector2 result = new Vector2((normalizedPos.x + normalizedX) * imageWidth, (normalizedPos.y + normalizedY) * imageHeight);
-
-        return result;
+        return new Vector2((normalizedPos.x + normalizedX) * imageWidth, (normalizedPos.y + normalizedY) * imageHeight);
     }
     #endregion
 }

@@ -110,10 +110,9 @@ public class FlaresManager : MonoBehaviour
         // Sun radius in pixels; used both as the off-screen margin and to turn flares off once the
         // sun looks large.
         float visPixels = screenHeight / 2.0f * sun.PlanetScreenSize;
-        float width = screenWidth;
 
         // z > 0 drops a sun behind the camera, whose projected x/y would otherwise look valid.
-        bool onTheScreen = screenPos.x > -visPixels && screenPos.x < width + visPixels && screenPos.y > -visPixels && screenPos.y < screenHeight + visPixels && screenPos.z > 0;
+        bool onTheScreen = screenPos.x > -visPixels && screenPos.x < screenWidth + visPixels && screenPos.y > -visPixels && screenPos.y < screenHeight + visPixels && screenPos.z > 0;
 
         if (onTheScreen && visPixels < 40)
         {

@@ -154,8 +154,7 @@ namespace Platform
 		
 		public virtual float YDisplacement()
 		{
-			float res = __getYDisplacement();
-			return res;
+			return __getYDisplacement();
 		}
 		
 		public virtual void UpdateMainWindow()
