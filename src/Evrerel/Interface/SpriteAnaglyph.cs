@@ -30,10 +30,10 @@ namespace Evrerel.Interface
 			
 			Mesh m = meshFilter.mesh;
 			
-			float uv_l = (float)uv_left;
-			float uv_t = (float)uv_height+(float)uv_top;
-			float uv_r = (float)uv_left +uv_width;
-			float uv_b = (float)uv_top;
+			float uv_l = uv_left;
+			float uv_t = uv_height+uv_top;
+			float uv_r = uv_left +uv_width;
+			float uv_b = uv_top;
 			
 			float hw = 0.5f*size.x;
 			float hh = 0.5f*size.y;//divides half of the size.x and y (width and height) into hw and hh float variables
