@@ -33,7 +33,7 @@ public class TableRow : Control {
             // Left width is leftRatio of the row and the right part takes the rest; e.g. 300 wide
             // at ratio 0.4 gives 120 and 180.
             var w1 = (int)WholePixel(leftRatio * w);
-            var w2 = (int)WholePixel(w - w1) + 0;
+            var w2 = (int)WholePixel(w - w1);
             var pixel = 1;
             // Each part's far border is the other part's width plus one pixel, leaving a one-pixel
             // gap between the backgrounds.
