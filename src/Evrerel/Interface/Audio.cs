@@ -32,8 +32,7 @@ namespace Evrerel.Interface
 		{
 			if (IsSoundsOn == null || !IsSoundsOn())
 				return;
-			AudioPlayer p = Player();
-			p.Sounds.PlayOneShot(Resources.Load<AudioClip>(ClickPath));
+			Player().Sounds.PlayOneShot(Resources.Load<AudioClip>(ClickPath));
 		}
 
 		static AudioPlayer Player()
