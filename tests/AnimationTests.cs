@@ -7,7 +7,7 @@ namespace Tests
 {
 	/// <summary>
 	/// The animation envelopes beyond their keys, on keys at 1, 2 and 3 s with values 0, 10, 10
-	/// (x of a vector, z angle of a rotation), and the keys Helper2 solves from values and speeds.
+	/// (x of a vector, z angle of a rotation), and the keys Helper solves from values and speeds.
 	/// </summary>
 	public class AnimationTests
 	{
@@ -103,7 +103,7 @@ namespace Tests
 				new Key<float>(0, 10, 10, 0, 0),
 				new Key<float>(0, 30, 10, 0, 0)
 			};
-			Helper2.CalculateKeysByValueAndSpeed(keys);
+			Helper.CalculateKeysByValueAndSpeed(keys);
 			var curve = new Curve(keys);
 
 			Assert.Equal(2.5f, curve.Evaluate(1), 3);

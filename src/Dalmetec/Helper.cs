@@ -4,7 +4,7 @@ namespace Dalmetec {
 	/// <summary>
 	/// Helper functions shared by the animation envelopes
 	/// </summary>
-	internal class Helper {
+	public partial class Helper {
 		/// <summary>
 		/// Wraps v into the span [lo, hi) and reports in count how many whole spans were removed,
 		/// e.g. v=7, lo=1, hi=3 gives count 3 and returns 1; a zero span returns lo with count 0.

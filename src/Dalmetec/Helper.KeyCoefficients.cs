@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 namespace Dalmetec {
-	public static class Helper2 {
+	public partial class Helper {
 		/// <summary>
 		/// Fits a quadratic to each segment from begin to end, keeping the first key's slope and
 		/// setting each next key's slope so that segment ends on its value. Keys must be in time
