@@ -28,25 +28,25 @@ namespace Dalmetec {
             bool begin = (from == previous);
             bool backwards = to < from;
             if (_target != null) {
-                foreach (Event loopcommand in events) {
-                    double time = (double)loopcommand.Time;
+                foreach (Event ev in events) {
+                    double time = (double)ev.Time;
                     if (backwards) {
                         if (begin) {
                             if (time >= to && time < from) {
                                 // The event struct itself is the message argument, so handlers
                                 // receive time, name and data.
-                                _target.SendMessage(loopcommand.FunctionName, loopcommand);
+                                _target.SendMessage(ev.FunctionName, ev);
                             }
                         } else if (time >= to && time <= from) {
-                            _target.SendMessage(loopcommand.FunctionName, loopcommand);
+                            _target.SendMessage(ev.FunctionName, ev);
                         }
                     } else {
                         if (begin) {
                             if (time > from && time <= to) {
-                                _target.SendMessage(loopcommand.FunctionName, loopcommand);
+                                _target.SendMessage(ev.FunctionName, ev);
                             }
                         } else if (time >= from && time <= to) {
-                            _target.SendMessage(loopcommand.FunctionName, loopcommand);
+                            _target.SendMessage(ev.FunctionName, ev);
                         }
                     }
                 }
