@@ -29,7 +29,7 @@ namespace Dalmetec {
             bool backwards = to < from;
             if (_target != null) {
                 foreach (Event ev in events) {
-                    double time = (double)ev.Time;
+                    double time = ev.Time;
                     if (backwards) {
                         if (begin) {
                             if (time >= to && time < from) {

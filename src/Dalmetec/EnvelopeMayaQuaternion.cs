@@ -102,7 +102,7 @@ namespace Dalmetec {
 
 			if (n != 0) {
 				// Example: keys going from 0 to 90 degrees with n = 2 add 180 degrees.
-				val += (Keys[max].Value - Keys[min].Value) * (float)n;
+				val += (Keys[max].Value - Keys[min].Value) * n;
 			}
 
 			return Quaternion.Euler(val);
