@@ -72,8 +72,8 @@ namespace Dalmetec {
 			List<Key<float>> keys = new List<Key<float>>();
 			int i;
 			Key<float> tmp;
-			float a, e;
-			double val, dVal;
+			float a;
+			double dVal;
 			float dt, out_tan, in_tan, _dda, _da;
 			for (i = 0; i < tangentKeys.Length; ++i) {
 				tmp = new Key<float>();
@@ -81,7 +81,6 @@ namespace Dalmetec {
 				if (i + 1 == tangentKeys.Length) {
 					tmp.Value = tangentKeys[i].Value;
 				} else {
-					val = tangentKeys[i].Value;
 					if (tangentKeys[i].Type == TangentType.Step) {
 						// Step keys hold their value flat until the next key.
 						_da = _dda = a = 0;
@@ -96,11 +95,10 @@ namespace Dalmetec {
 						_dda = (float)((3 * dVal / dt - 3 * out_tan - (in_tan - out_tan)) / dt);
 						a = (float)(dVal / (dt * dt * dt) - out_tan / (dt * dt) - _dda / dt);
 					}
-					e = (float)val;
 					tmp.Cubic = a;
 					tmp.Quadratic = _dda;
 					tmp.Linear = _da;
-					tmp.Value = e;
+					tmp.Value = tangentKeys[i].Value;
 				}
 				keys.Add(tmp);
 			}
@@ -125,7 +123,7 @@ namespace Dalmetec {
 			List<Key<Vector3>> keys = new List<Key<Vector3>>();
 			int j;
 			Key<Vector3> tmp;
-			double val, dVal;
+			double dVal;
 			int k;
 			float[] a = new float[3];
 			float[] dt = new float[3];
@@ -145,7 +143,6 @@ namespace Dalmetec {
 					// fit below.
 					arr = new TangentKey<float>[][]{ X, Y, Z };
 					for (k = 0; k < 3; ++k) {
-						val = arr[k][j].Value;
 						if (arr[k][j].Type == TangentType.Step) {
 							_da[k] = _dda[k] = a[k] = 0;
 						} else {
@@ -157,7 +154,7 @@ namespace Dalmetec {
 							_dda[k] = (float)((3 * dVal / dt[k] - 3 * out_tan[k] - (in_tan[k] - out_tan[k])) / dt[k]);
 							a[k] = (float)(dVal / (dt[k] * dt[k] * dt[k]) - out_tan[k] / (dt[k] * dt[k]) - _dda[k] / dt[k]);
 						}
-						_val[k] = (float)val;
+						_val[k] = arr[k][j].Value;
 					}
 					for (k = 0; k < 3; k++) {
 						// Writes the components one at a time through the Vector3 indexer.
