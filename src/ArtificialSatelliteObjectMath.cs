@@ -80,7 +80,7 @@ public class ArtificialSatelliteObjectMath : IBodyMath
         eci.SetUnitsKm();
         Vector kmpos = eci.Position;
         // Kilometres are divided by 6371, so a point 6371 km out has magnitude 1.
-        kmpos.Mul(1.0 / 6371.0);
+        kmpos.Mul(1.0 / AstroConstants.EarthRadius);
 
         // Axes are remapped from the ECI (X, Y, Z) to (-X, Z, -Y) before the frame rotation.
         Evrerel.MathLib.Vector3D pos = new Evrerel.MathLib.Vector3D(-kmpos.X, kmpos.Z, -kmpos.Y);
