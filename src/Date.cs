@@ -28,8 +28,8 @@ public class Date
         if (gregorian) {
             // Counts the century leap days the Gregorian calendar drops, measured from the 1582
             // reform.
-            double alpha = Date.INT((Z_int - 1867216.25) / 36524.25);
-            A = Z_int + 1 + (int)alpha - Date.INT(Date.INT(alpha) / 4.0);
+            int alpha = Date.INT((Z_int - 1867216.25) / 36524.25);
+            A = Z_int + 1 + alpha - Date.INT(alpha / 4.0);
         } else A = Z_int;
         int B = A + 1524;
         int C = Date.INT((B - 122.1) / 365.25);
@@ -93,7 +93,7 @@ public class Date
         if (gregorian) {
             A = Date.INT(Y / 100.0);
             // Gregorian correction: for Y = 2000, A = 20 and B = 2 - 20 + 5 = -13.
-            B = 2 - A + (int)Date.INT(A / 4.0);
+            B = 2 - A + Date.INT(A / 4.0);
         }
         return Date.INT(365.25 * (Y + 4716)) + Date.INT(30.6001 * (M + 1)) + F + B - 1524.5;
     }
