@@ -72,11 +72,11 @@ public class ArtificialSatelliteObjectMath : IBodyMath
         }
 
         // Days are converted to minutes since epoch; half a day gives 720.
-        double min = (jd - curOrbit.Epoch.Date) * 24 * 60;
+        double minutes = (jd - curOrbit.Epoch.Date) * 24 * 60;
 
         Eci eci;
 
-        eci = curOrbit.getPosition(min);
+        eci = curOrbit.getPosition(minutes);
         eci.SetUnitsKm();
         Vector kmpos = eci.Position;
         // Kilometres are divided by 6371, so a point 6371 km out has magnitude 1.
