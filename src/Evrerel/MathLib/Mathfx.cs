@@ -15,8 +15,7 @@ namespace Evrerel.MathLib
         /// </summary>
         public static float FindNearestAngle(float current, float target)
         {
-            double twoPi = 2 * Math.PI;
-            double delta = MathEx.Remainder(target - current + Math.PI, twoPi) - Math.PI;
+            double delta = MathEx.Remainder(target - current + Math.PI, 2 * Math.PI) - Math.PI;
             return (float)(current + delta);
         }
 
