@@ -36,7 +36,7 @@ public class GalaxyModel : MonoBehaviour
     /// <summary>
     /// Forces re-creation of galaFaceRenderers array
     /// </summary>
-    public void DropaGalaFaceRenderers()
+    public void DropGalaFaceRenderers()
     {
         _galaFaceRenderers = null;
     }
@@ -44,7 +44,7 @@ public class GalaxyModel : MonoBehaviour
     private void SetGalaxySkyboxAlpha(float alpha)
     {
         // Face renderers are looked up from the root object "Gala" once and cached;
-        // DropaGalaFaceRenderers forces a new lookup.
+        // DropGalaFaceRenderers forces a new lookup.
         if (_galaFaceRenderers == null)
         {
             GameObject gala = GameObject.Find("/Gala");
@@ -89,7 +89,7 @@ public class GalaxyModel : MonoBehaviour
         transform.position = SunPos * 10 * 1e-10f;
     }
 
-    public void UpdateFix(Vector3 cameraPosition, float PSS, Vector3 sunPos, Vector3 jupiterPos)
+    public void UpdateFix(Vector3 cameraPosition, float planetScreenSize, Vector3 sunPos, Vector3 jupiterPos)
     {
         float camDist = cameraPosition.magnitude;
         // Example: camDist 1.1e12 gives 1 - 1e12/2e12 = 0.5.
@@ -101,8 +101,8 @@ public class GalaxyModel : MonoBehaviour
 
         float angleFade = 1;
         float kuiperBeltVisibility = 1;
-        // Hidden once PSS reaches 0.1; also fades as the sun grows distant (full until 7.5e7).
-        kuiperBeltVisibility = 1 - Mathf.Clamp01(10 * PSS);
+        // Hidden once planetScreenSize reaches 0.1; also fades as the sun grows distant (full until 7.5e7).
+        kuiperBeltVisibility = 1 - Mathf.Clamp01(10 * planetScreenSize);
         float minPixelToHide = 15000000;
         float cameraSunDistance = Vector3.Distance(cameraPosition, sunPos);
         float pixels = Mathf.Clamp01(5 * minPixelToHide / cameraSunDistance);
