@@ -145,15 +145,15 @@ public class StarLabels : MonoBehaviour {
 			float planeDistMeasure = i == selectedStarIndex ? 0 : dist / p.magnitude;
 		
 			bool shouldActivate = labelMove != 0;
-			Vector3 pos__ = new Vector3();
+			Vector3 labelScreenPosition = new Vector3();
 			if(shouldActivate) {
-				pos__ = mainCamera.WorldToScreenPoint(position);
-				_screenPositions[i] = pos__;
+				labelScreenPosition = mainCamera.WorldToScreenPoint(position);
+				_screenPositions[i] = labelScreenPosition;
 				_screenPositions[i].z = 0;
 			}
 			
 			// screenspace clip
-			shouldActivate &= pos__.z >= 0;//условие, что объект в поле зрения
+			shouldActivate &= labelScreenPosition.z >= 0;//условие, что объект в поле зрения
 			
 			if(_starLabels[i].gameObject.activeSelf != shouldActivate) {
 				_starLabels[i].gameObject.SetActive(shouldActivate);
@@ -161,20 +161,20 @@ public class StarLabels : MonoBehaviour {
 			
 			_isAnyStarLabelVisible |= shouldActivate;
 
-			pos__.z = labelDist + planeDistMeasure *
+			labelScreenPosition.z = labelDist + planeDistMeasure *
 					(planeDistMeasure > 0 ? maxDistanceAfterLabelDist : maxDistanceBeforeLabelDist);
 	        
 			// Hide 0 means fully hidden, so the label is sent beyond the far plane.
 			if(_starLabels[i].Hide == 0) {
-				pos__.z = camFar + 100;
+				labelScreenPosition.z = camFar + 100;
 			}
 			
 			// A label already beyond the far plane is not moved again while it stays hidden.
-			if(pos__.z > camFar && (_starLabels[i].transform.position.z > camFar || pos__.z <= camFar)) {
+			if(labelScreenPosition.z > camFar && (_starLabels[i].transform.position.z > camFar || labelScreenPosition.z <= camFar)) {
 		    	continue;
 			}
 			
-			_starLabels[i].transform.position = labelsCamera.ScreenToWorldPoint(pos__);
+			_starLabels[i].transform.position = labelsCamera.ScreenToWorldPoint(labelScreenPosition);
 		}
 			
 		bool skipCreateNewSortedList = false;
@@ -270,7 +270,7 @@ public class StarLabels : MonoBehaviour {
 		var index = -1;
 		// Only labels within an eighth of the screen size on both axes count, and the closest one
 		// wins. The method returns -1 if none qualifies.
-		float fn = 1e+10f;
+		float closestDistance = 1e+10f;
 	
 		for(int i = 0; i < _starLabels.Count; ++i) {
 			var starLabel = _starLabels[i];
@@ -287,9 +287,9 @@ public class StarLabels : MonoBehaviour {
                 continue;
 			
 			var dist = x * x +  y * y;
-			if (dist < fn) {
+			if (dist < closestDistance) {
                 index = i;
-                fn = dist;
+                closestDistance = dist;
 			}
 		}
 		
