@@ -83,12 +83,12 @@ public class SolarAnimator : MonoBehaviour
         float thetaCurrent = ss.SolarCameraManager.Theta;
         float thetaTo = appear ? 0.05f : ss.SolarCameraManager.PreviousTheta;
 
-        AnimationClip orreryClip = new AnimationClip();
-        orreryClip.legacy = true;
+        AnimationClip infoClip = new AnimationClip();
+        infoClip.legacy = true;
         const float timeStart = 0.0f;
         const float timeEnd = 2.0f;
 
-        AnimationCurve curveRot = new AnimationCurve(new Keyframe(timeStart, 0.0f, 0, 0),
+        AnimationCurve curveDist = new AnimationCurve(new Keyframe(timeStart, 0.0f, 0, 0),
            new Keyframe(timeEnd, 1.0f, 0, 0));
 
         Vector3 upCurrent = ss.SolarCameraManager.MainUp;
@@ -98,20 +98,20 @@ public class SolarAnimator : MonoBehaviour
         var planetDistTo = appear ? SolarSystem.Instance.SolarCameraManager.GetDistanceToObjectByScreenSize(s, ss.SelectedPlanet.Radius) 
                                   : ss.SolarCameraManager.PreviousDistance;
         ss.SolarCameraManager.PrepareForInfoAnimation(planetDistTo);
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "AnimatedDistance", curveRot);
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "Alpha",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "AnimatedDistance", curveDist);
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "Alpha",
                             AnimationCurve.EaseInOut(timeStart, alphaCurrent, timeEnd, clockWise));
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "Theta",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "Theta",
                             AnimationCurve.EaseInOut(timeStart, thetaCurrent, timeEnd, thetaTo));
 
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.x",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.x",
                             AnimationCurve.EaseInOut(timeStart, upCurrent.x, timeEnd, upTo.x));
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.y",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.y",
                             AnimationCurve.EaseInOut(timeStart, upCurrent.y, timeEnd, upTo.y));
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.z",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "MainUp.z",
                             AnimationCurve.EaseInOut(timeStart, upCurrent.z, timeEnd, upTo.z));
 
-        orreryClip.SetCurve("/CameraManager", typeof(CameraManager), "InfoRotation",
+        infoClip.SetCurve("/CameraManager", typeof(CameraManager), "InfoRotation",
                             AnimationCurve.EaseInOut(timeStart,
                                                      ss.SolarCameraManager.InfoRotation,
                                                      timeEnd, 0.0f));
@@ -119,8 +119,8 @@ public class SolarAnimator : MonoBehaviour
         var animationName = appear
                                 ? "info_appear_state"
                                 : "info_disappear_state";
-        AddEvent(orreryClip, timeEnd + 0.1f, "StopAnimation", animationName);
-        PlayAnimation(animationName, 1, orreryClip, WrapMode.ClampForever);
+        AddEvent(infoClip, timeEnd + 0.1f, "StopAnimation", animationName);
+        PlayAnimation(animationName, 1, infoClip, WrapMode.ClampForever);
     }
 
     public void TurnOrreryOn(SolarSystem ss)
@@ -128,7 +128,7 @@ public class SolarAnimator : MonoBehaviour
         Planet startPlanet = ss.SelectedPlanet;
         float timeStart = 2f;
         float timeEnd = 4f;
-        float currentDistLn = ss.SolarCameraManager.Distance;
+        float currentDist = ss.SolarCameraManager.Distance;
         float distTo = SolarSystem.Instance.SolarCameraManager.GetDistanceToObjectByScreenSize(Planet.TARGET_SCREEN_SIZE, startPlanet.RealRadius*startPlanet.MultRadius);
         Planet selected = startPlanet;
         // Climbs parent links up to the main planet, so ParentPlanet must lead to one or the loop
@@ -142,7 +142,7 @@ public class SolarAnimator : MonoBehaviour
         // Distance is keyed in log space so zooming across orders of magnitude looks even. The
         // middle key, added only when the planet has a parent, pulls out far enough to frame the
         // sibling orbits: 0.2 is the screen fraction and 0.1 the size of the main planet.
-        distCurve.AddKey(new Keyframe(0.0f, Mathf.Log(currentDistLn), 0, 0));
+        distCurve.AddKey(new Keyframe(0.0f, Mathf.Log(currentDist), 0, 0));
         if (startPlanet.ParentPlanet)
         {
             var parent = SolarSystem.Instance.SolarCameraManager.GetDistanceToObjectByScreenSize(0.1f, selected.Radius);
@@ -190,7 +190,7 @@ public class SolarAnimator : MonoBehaviour
         Planet startPlanet = ss.SelectedPlanet;
         float timeStart = 2f;
         float timeEnd = 4f;
-        float currentDistLn = ss.SolarCameraManager.Distance;
+        float currentDist = ss.SolarCameraManager.Distance;
         float distTo = SolarSystem.Instance.SolarCameraManager.GetDistanceToObjectByScreenSize(Planet.TARGET_SCREEN_SIZE, startPlanet.RealRadius);
         Planet selected = startPlanet;
         for (; !selected.IsMainPlanet; selected = selected.ParentPlanet)
@@ -199,7 +199,7 @@ public class SolarAnimator : MonoBehaviour
         AnimationClip clip = new AnimationClip();
         clip.legacy = true;
         var distCurve = new AnimationCurve();
-        distCurve.AddKey(new Keyframe(0.0f, Mathf.Log(currentDistLn), 0, 0));
+        distCurve.AddKey(new Keyframe(0.0f, Mathf.Log(currentDist), 0, 0));
         if (startPlanet.ParentPlanet)
         {
             var parent = SolarSystem.Instance.SolarCameraManager.GetDistanceToObjectByScreenSize(0.1f, selected.Radius);
