@@ -77,7 +77,7 @@ public class PlanetTrajectory
     string _objectName;
     int _orbitAlphaInvDir = 0;         // 0 - stay , -1 - increese visibility , +1 - reduce visivility
     
-    public PlanetTrajectory(string name, IBodyMath t, bool simpleOrbit)
+    public PlanetTrajectory(string name, IBodyMath bodyMath, bool simpleOrbit)
     {
         _objectName = name;
         _simpleOrbit = _hasUniformOrbit = simpleOrbit;
@@ -97,10 +97,10 @@ public class PlanetTrajectory
             _bufferLength = SEGMENTS * 3;
         }
 
-        SetBodyMath(t);
+        SetBodyMath(bodyMath);
     }
 
-    public void SetBodyMath(IBodyMath t)
+    public void SetBodyMath(IBodyMath bodyMath)
     {
         // The single point that CalculateOrbitSimple left for a stationary body gives way to the
         // mode the trajectory was made with (the detailed mode sizes its buffer on its first call).
@@ -112,7 +112,7 @@ public class PlanetTrajectory
             _orbitData = new Vector3[_bufferLength];
             _orbitAlphaInvDir = 0;
         }
-        ObjectMath = t;
+        ObjectMath = bodyMath;
         Recalculate();
     }
 
