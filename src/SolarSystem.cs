@@ -44,7 +44,7 @@ public class SolarSystem : Control {
 	private AnimatedValue<Quaternion> anRotCam;
 
 	private float _qAddLimitAngle;
-	private float SPSS;
+	private float _selectedPlanetScreenSize;
 
 	public SunGlowFake sunGlowFake;
 	public double JDPerSecond;
@@ -1367,22 +1367,22 @@ public class SolarSystem : Control {
 			}
 		}
 		
-		float closestStupidDistance = 1e10f;
-		Planet closestStupid = null;
-		sun.FindClosest(clickPos3d, ref closestStupid, ref closestStupidDistance);
+		float closestOnScreenDistance = 1e10f;
+		Planet closestOnScreen = null;
+		sun.FindClosest(clickPos3d, ref closestOnScreen, ref closestOnScreenDistance);
 		
-		if (closestStupid != null) {
-			Debug.Log("Closest planet = "  + closestStupid.name + " on distance " + closestStupidDistance);
+		if (closestOnScreen != null) {
+			Debug.Log("Closest planet = "  + closestOnScreen.name + " on distance " + closestOnScreenDistance);
 		}
 		
 		if (closestPlanet == null) {
-			closestPlanet = closestStupid;
-		} else if (closestStupid != null) {
-			float distance1 = Vector3.Distance(closestStupid.LastPosition, SolarCameraManager.MainCameraTransform.position);
+			closestPlanet = closestOnScreen;
+		} else if (closestOnScreen != null) {
+			float distance1 = Vector3.Distance(closestOnScreen.LastPosition, SolarCameraManager.MainCameraTransform.position);
 			float distance2 = Vector3.Distance(closestPlanet.LastPosition, SolarCameraManager.MainCameraTransform.position);
 			if (distance1 < distance2) {
 				closestHitDistance = distance1;
-				closestPlanet = closestStupid;
+				closestPlanet = closestOnScreen;
 			}
 		}
 		
@@ -1812,11 +1812,11 @@ public class SolarSystem : Control {
 			float velCoef = 1.0f;
 			// Pan speed rises with planet screen size: 1x up to size 1, 1..7x up to size 2, then
 			// 7..30x up to size 7.
-			if (SPSS > 1) {
-				if (SPSS < 2) {
-					velCoef = MathEx.RemapToRange(SPSS, 1, 2, 1, 7);
+			if (_selectedPlanetScreenSize > 1) {
+				if (_selectedPlanetScreenSize < 2) {
+					velCoef = MathEx.RemapToRange(_selectedPlanetScreenSize, 1, 2, 1, 7);
 				} else {
-					velCoef = MathEx.RemapToRange(SPSS, 2, 7, 7, 30);
+					velCoef = MathEx.RemapToRange(_selectedPlanetScreenSize, 2, 7, 7, 30);
 				}
 			}
 
@@ -2386,16 +2386,16 @@ public class SolarSystem : Control {
 		if (SelectedPlanet != null) {
 			_qAddLimitAngle = 1f;
 
-			SPSS = SelectedPlanet.PlanetScreenSize;
+			_selectedPlanetScreenSize = SelectedPlanet.PlanetScreenSize;
 			
 			_qAddLimitAngle = 80;
 			
 			// Pan limit on the look offset: about 14-15 degrees for small planets, rising to 40 at
 			// two screen sizes, 80 beyond, and 1 on the info screen.
-			if (SPSS < 1)
-				_qAddLimitAngle = MathEx.RemapToRange(SPSS, 0f, 1f, 14, 15);
-			else if (SPSS < 2)
-				_qAddLimitAngle = MathEx.RemapToRange(SPSS, 1f, 2f, 15, 40);
+			if (_selectedPlanetScreenSize < 1)
+				_qAddLimitAngle = MathEx.RemapToRange(_selectedPlanetScreenSize, 0f, 1f, 14, 15);
+			else if (_selectedPlanetScreenSize < 2)
+				_qAddLimitAngle = MathEx.RemapToRange(_selectedPlanetScreenSize, 1f, 2f, 15, 40);
 			else
 				_qAddLimitAngle = 80;
 			
