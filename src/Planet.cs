@@ -1681,10 +1681,10 @@ public class Planet : MonoBehaviour, IInfoObject
 
         if (initialVisibility != 0.0f && _trajectory.OrbitRenderer != null)
         {
-            var reCameraPosotion = SolarSystem.Instance.SolarCameraManager.MainCameraTransform.forward;
+            var cameraForward = SolarSystem.Instance.SolarCameraManager.MainCameraTransform.forward;
 
             var r = (Vector3)_trajectory.Normal;
-            var an = Vector3.Angle(reCameraPosotion, r);
+            var an = Vector3.Angle(cameraForward, r);
             if (an > 90)
             {
                 an = 180 - an;
