@@ -21,7 +21,7 @@ public static class Comets
     {
         // AU expressed in kilometres. The first orbit argument is therefore in km: 0.914142 au ≈
         // 1.3675e8 km.
-        double au = 149597870700.0 / 1000.0;
+        double au = AstroConstants.AU;
 
         // Every comet orbits the sun in the ecliptic frame. Halley alone uses a precessing
         // rotation model; the others spin uniformly.

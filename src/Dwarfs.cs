@@ -24,7 +24,7 @@ public static class Dwarfs
     static Dwarfs()
     {
         // AU in kilometres. For example, Sedna's 75.8144 au ≈ 1.134e10 km.
-        double au = 149597870700.0 / 1000.0;
+        double au = AstroConstants.AU;
 
         // Every body here orbits the sun in the ecliptic frame. Arguments with an f suffix are
         // single-precision literals widened to double, so they carry float rounding (339.85f is

@@ -1380,7 +1380,7 @@ public class Planet : MonoBehaviour, IInfoObject
         // 2451545.0 is the Julian date of the J2000 epoch. The result is the fraction of the
         // current turn, negated, so it lies in (−1, 0]. For example, 2.25 periods since the epoch
         // gives −0.25.
-        double rotation = ((jd - 2451545.0) / rp);
+        double rotation = ((jd - AstroConstants.J2000) / rp);
         rotation -= Math.Floor(rotation);
         return ((float)rotation) * -1;
     }

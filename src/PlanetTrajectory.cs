@@ -28,7 +28,7 @@ public class PlanetTrajectory
     /// than 999 adaptive steps would run past its end.
     /// </summary>
     static double[] jdtmp = new double[1000];
-    static double JDSTART = 2451545.0;
+    static double JDSTART = AstroConstants.J2000;
 
     /// <summary>
     /// Normal to the orbit plane

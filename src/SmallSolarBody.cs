@@ -42,7 +42,7 @@ public class SmallSolarBody
         // EllipticalOrbit takes the pericenter distance in km: a(1-e) in AU times the AU in km.
         // For Ceres, 2.7677 × 0.9242 ≈ 2.558 AU ≈ 3.83e8 km. Period is converted to days at 365.25
         // days per year.
-        return new EllipticalOrbit(semiMajorAxis*(1 - eccentricity)*149597870.700, eccentricity, inclination,
+        return new EllipticalOrbit(semiMajorAxis*(1 - eccentricity)*AstroConstants.AU, eccentricity, inclination,
                                    ascendingNode,
                                    argOfPericenter,
                                    meanAnomaly, periodInYears*365.25, epoch, false);

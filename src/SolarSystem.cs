@@ -1517,7 +1517,7 @@ public class SolarSystem : Control {
 		angle *= moveCoef;
 		
 		if (_currentState == State.InfoScreen) {
-			ortho = Quaternion.AngleAxis (-57.29578f * SolarCameraManager.Alpha + 180f, Vector3.up) * ortho;
+			ortho = Quaternion.AngleAxis (-Mathf.Rad2Deg * SolarCameraManager.Alpha + 180f, Vector3.up) * ortho;
 			
 			anRotPlanet.Target = Quaternion.AngleAxis (-angle, ortho);
 			
@@ -1930,7 +1930,7 @@ public class SolarSystem : Control {
 				return;
 			
 			// Radians to degrees.
-			float angle2 = angle * 57.29578f;
+			float angle2 = angle * Mathf.Rad2Deg;
 
 			angle2 *= swirlCoef;
 			
@@ -2224,7 +2224,7 @@ public class SolarSystem : Control {
 		
 		// Auto-rotation decays toward ±0.1 degree per frame and then keeps that slow drift.
 		if (_slideAngle != 0 && !MoveTime.IsActive()) {
-			float minAngle = _slideAngle < 0 ? -0.1f : MIN_ANGLE_SPEED;
+			float minAngle = _slideAngle < 0 ? -MIN_ANGLE_SPEED : MIN_ANGLE_SPEED;
 			
 			if (Math.Abs(_slideAngle) > MIN_ANGLE_SPEED) {
 				_slideAngle = Mathf.SmoothDamp(_slideAngle, minAngle, ref slideAngleSpeed, 1f);
