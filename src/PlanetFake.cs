@@ -249,7 +249,7 @@ public class PlanetFake : MonoBehaviour
 		}
 			
 		if (RotateSpeed != 0)
-			_surfaceTransform.localRotation = Quaternion.AngleAxis((float)MathEx.Remainder((double)(RotateSpeed * elapsedTime), 360.0), Vector3.up);
+			_surfaceTransform.localRotation = Quaternion.AngleAxis((float)MathEx.Remainder(RotateSpeed * elapsedTime, 360.0), Vector3.up);
 		if (_hasTexture[(int)SurfaceTexture.CLOUDS]) {
 			float cloudsTextureOffsetX = CloudsRotateSpeed * elapsedTime;
 			// Keeps only the fractional part, so the offset stays in [0,1) and does not lose
@@ -267,7 +267,7 @@ public class PlanetFake : MonoBehaviour
 			_atmosphereTransform.GetComponent<Renderer>().material.mainTextureScale = new Vector2(1.0f, textureScaleY);
 			// Centers the stretched texture vertically. Example: a scale of 3 gives an offset of
 			// -1.
-			_atmosphereTransform.GetComponent<Renderer>().material.mainTextureOffset = (Vector2)(new Vector3(1.0f, 0.5f - 0.5f * textureScaleY));
+			_atmosphereTransform.GetComponent<Renderer>().material.mainTextureOffset = new Vector3(1.0f, 0.5f - 0.5f * textureScaleY);
 		}
 
 		if (raGroup != null)

@@ -90,7 +90,7 @@ public class PlanetInterior
 
 		var clip = _interiorAnimation.GetClip(_interiorAnimationName);
 		clip.wrapMode = WrapMode.Once;
-		_interiorAnimation[_interiorAnimationName].speed = (float)(on ? 1 : -1);
+		_interiorAnimation[_interiorAnimationName].speed = on ? 1 : -1;
 		_interiorAnimation.Play(_interiorAnimationName);
 	}
 

@@ -266,7 +266,7 @@ public class PlanetTrajectory
         Vector3D curPos = spline.GetValue(startJD);
         Vector3D newPos;
         double newJD;
-        double stepJD = OrbitPeriod / (double)32;
+        double stepJD = OrbitPeriod / 32.0;
         while (true)
         {
             i++;
@@ -497,10 +497,10 @@ public class PlanetTrajectory
                     long dstOffset3 = srcSize + srcOffset;
                     long correction = Math.Min(size - dstOffset2, srcSize);
 
-                    Array.Copy(_orbitData, (long)curB, _orbitData, dstOffset2, correction);
-                    Array.Copy(jdData, (long)curB, jdData, dstOffset2, correction);
+                    Array.Copy(_orbitData, curB, _orbitData, dstOffset2, correction);
+                    Array.Copy(jdData, curB, jdData, dstOffset2, correction);
                     RecalcOrbitData((int)dstOffset1, (int)(dstOffset2 - 1), base1period, base1step);
-                    RecalcOrbitData((int)dstOffset3, (int)(jdData.Length - 1), period2, step2 + 1);
+                    RecalcOrbitData((int)dstOffset3, jdData.Length - 1, period2, step2 + 1);
                     _indexHead = GetJDRightBorder(jd);
                     _indexTail = GetJDRightBorder(jdData[_indexHead] - OrbitPeriod);
                     if (_indexHead < 0 || _indexHead >= jdData.Length)

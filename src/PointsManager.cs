@@ -93,12 +93,12 @@ public class PointsManager
             float r = (pos - GalaxyModel.SunPos).magnitude / 7e14f;
             r = Math.Max(r, 0.00001f);
 
-            galact.Sizes[i] = galact.Sizes[i] / (float)r;
+            galact.Sizes[i] = galact.Sizes[i] / r;
 
             // Keeps the sign of y and only ever enlarges its magnitude. The divisor is at least
             // 0.4, so a point at r = 0.001 gets |y| / 0.4, which is 2.5 times |y|. A point with y
             // exactly 0 yields 0/0, which is NaN.
-            posg.y = posg.y / Mathf.Abs(posg.y) * Mathf.Max(Mathf.Abs(posg.y), Mathf.Abs(posg.y) / Mathf.Max((float)r * 190f, 0.4f));
+            posg.y = posg.y / Mathf.Abs(posg.y) * Mathf.Max(Mathf.Abs(posg.y), Mathf.Abs(posg.y) / Mathf.Max(r * 190f, 0.4f));
 
             galact.Points[i] = AstroConstants.GalaxyRotation * posg;
             galact.Points[i] = galact.Points[i] * (float)1E-10;

@@ -40,7 +40,7 @@ public class ProtoStorage : MonoBehaviour
         if (ps)
             return ps;
 
-        var protoGO = (GameObject) new GameObject("ProtoStorage");
+        var protoGO = new GameObject("ProtoStorage");
         ps = protoGO.AddComponent<ProtoStorage>();
         return ps;
     }
