@@ -77,9 +77,7 @@ public class GalaxyModel : MonoBehaviour
     {
         // Both sides of the galaxy plane count equally; dot 0.05 maps to alpha 0 and 0.25 to 1.
         float dot = Mathf.Abs(Vector3.Dot(cameraPosition, fwd));
-        float alpha = MathEx.RemapToRange(dot, _minDotProduct, _maxDotProduct, 0, 1);
-
-        return alpha;
+        return MathEx.RemapToRange(dot, _minDotProduct, _maxDotProduct, 0, 1);
     }
 
     void Start()

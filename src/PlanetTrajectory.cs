@@ -787,8 +787,7 @@ public class PlanetTrajectory
             Quaternion spin = (Quaternion)ObjectMath.GetSpin(jd);
             // Applies spin after the equator orientation, then converts from right-handed to
             // Unity's left-handed frame.
-            Quaternion res = Mathfx.Rh2LhAndConjugate(spin * ori);
-            return res;
+            return Mathfx.Rh2LhAndConjugate(spin * ori);
         }
         return Quaternion.identity;
     }

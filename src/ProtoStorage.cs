@@ -34,9 +34,7 @@ public class ProtoStorage : MonoBehaviour
     /// </summary>
     public static ProtoStorage FindOrCreateStorage()
     {
-        ProtoStorage ps = null;
-
-        ps = (ProtoStorage) FindObjectOfType(typeof(ProtoStorage));
+        var ps = (ProtoStorage) FindObjectOfType(typeof(ProtoStorage));
         if (ps)
             return ps;
 
