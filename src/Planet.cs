@@ -681,11 +681,15 @@ public class Planet : MonoBehaviour, IInfoObject
         var texIndex = 0;
         for (var pp = Device.IsTablet ? 1f : 1.5f; texIndex < TexLOD.Length && p > pp * TexLOD[texIndex]; texIndex++) ;
 
+        // If p passes every step, the loop leaves texIndex one past the end, so it is clamped
+        // back to the largest size.
         if (texIndex == TexLOD.Length)
         {
             texIndex = TexLOD.Length - 1;
         }
 
+        // Without vertex programs, only the smallest texture size is used. When the largest size
+        // is not allowed, index 3 drops to 2.
         if (!FeaturesAvailability.SupportVertexProgram)
         {
             texIndex = 0;
@@ -734,6 +738,8 @@ public class Planet : MonoBehaviour, IInfoObject
                     }
                     else
                     {
+                        // The texture is still loading. _needTexture keeps TexturesPrepared false, and
+                        // CheckTextures keeps polling the manager until the texture arrives.
                         _needTexture[i] = true;
 
                         var loadedIndex = i;
@@ -1758,15 +1764,11 @@ public class Planet : MonoBehaviour, IInfoObject
             CurrentOrbitColor.a = OrbitColor.a * alpha;
 
             _trajectory.OrbitRenderer.color = CurrentOrbitColor;
-            // If p passes every step, the loop leaves texIndex one past the end, so it is clamped
-            // back to the largest size.
             _trajectory.OrbitRenderer.transform.localScale = Vector3.one * LocalMultiplier * GlobalMultiplier;
         }
 
         _trajectory.UpdateOrbitRenderer(initialVisibility);
 
-        // Without vertex programs, only the smallest texture size is used. When the largest size
-        // is not allowed, index 3 drops to 2.
         UpdateLod();
         UpdateVisibilities();
         MoveChildren(jd, maxJdPerSecond, initialVisibility, currentVisibility, thetaVisibility, cameraPosition);
@@ -1819,8 +1821,6 @@ public class Planet : MonoBehaviour, IInfoObject
     {
         if (this != SolarSystem.Instance.sun || !child.IsStar)
         {
-            // The texture is still loading. _needTexture keeps TexturesPrepared false, and
-            // CheckTextures keeps polling the manager until the texture arrives.
             return true;
         }
 
