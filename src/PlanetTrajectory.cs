@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// This class is the trajectory of planetary motion
-/// When you update the object, you need to create the appropriate ihBodyMath
+/// When you update the object, you need to create the appropriate IBodyMath
 /// </summary>
 public class PlanetTrajectory
 {
@@ -75,7 +75,7 @@ public class PlanetTrajectory
     long _borderLeft, _borderRight;
     double _orbitDrawStep;
     string _objectName;
-    int _orbitAlphaInvDir = 0;         // 0 - stay , -1 - increese visibility , +1 - reduce visivility
+    int _orbitAlphaInvDir = 0;         // 0 - stay, -1 - reduce visibility, +1 - increase visibility
     
     public PlanetTrajectory(string name, IBodyMath bodyMath, bool simpleOrbit)
     {
