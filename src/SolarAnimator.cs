@@ -34,13 +34,13 @@ public class SolarAnimator : MonoBehaviour
         PlayAnimation("demo_text_show", 3, aclip, WrapMode.ClampForever);
     }
 
-    void PlayAnimationLoop(string na, int lay, AnimationClip clip)
+    void PlayAnimationLoop(string animationName, int layer, AnimationClip clip)
     {
-        _animation.AddClip(clip, na);
-        AnimationState state = _animation[na];
-        state.layer = lay;
+        _animation.AddClip(clip, animationName);
+        AnimationState state = _animation[animationName];
+        state.layer = layer;
         state.wrapMode = WrapMode.Loop;
-        _animation.Play(na);
+        _animation.Play(animationName);
     }
 
     public void CameraInfoAnimation(SolarSystem ss, float toDistance)
@@ -241,17 +241,17 @@ public class SolarAnimator : MonoBehaviour
         PlayAnimation("list_planets_disappear_state", 1, clip, WrapMode.ClampForever);
     }
 
-    public void PlayAnimation(string na, int lay, AnimationClip clip, WrapMode mode)
+    public void PlayAnimation(string animationName, int layer, AnimationClip clip, WrapMode mode)
     {
-        _animation.AddClip(clip, na);
-        AnimationState state = _animation[na];
+        _animation.AddClip(clip, animationName);
+        AnimationState state = _animation[animationName];
         // Checked because a failed AddClip leaves no state to configure; the error is logged and
         // nothing plays.
         if (state)
         {
-            state.layer = lay;
+            state.layer = layer;
             state.wrapMode = mode;
-            _animation.Play(na);
+            _animation.Play(animationName);
         }
         else
         {
