@@ -159,32 +159,32 @@ public class OriginalSpinner : SpriteBase
     /// </summary>
     public void Spin(float delta, bool fictive)
     {
-        bool flag = false;
+        bool heldAtLimit = false;
         if (valueProvider != null)
         {
-            double num = valueProvider.GetValue();
+            double value = valueProvider.GetValue();
             if (!fictive)
             {
-                num -= delta / _sliderScale;
+                value -= delta / _sliderScale;
             }
-            // When the provider accepts the update, which suggests the value hit a limit, the
+            // When the provider holds the value at a limit, the
             // strip keeps moving in a damped way and the overshoot builds up in
             // _fictiveSliderPosDelta.
-            flag = valueProvider.UpdateValue(num);
+            heldAtLimit = valueProvider.UpdateValue(value);
         }
-        if (flag)
+        if (heldAtLimit)
         {
             _touchSliderSpeed = 0f;
             // The more overshoot has built up, the less a real drag adds. For example, an
             // overshoot of 40 with repeat_height 80 gives 0.375, so a real drag keeps 62.5% of its
             // delta.
-            float num2 = Mathf.Clamp01(0.75f * Mathf.Abs(_fictiveSliderPosDelta) / repeat_height);
+            float share = Mathf.Clamp01(0.75f * Mathf.Abs(_fictiveSliderPosDelta) / repeat_height);
             if (!fictive)
             {
-                num2 = 1f - num2;
+                share = 1f - share;
                 SliderSpeed *= 0.9f;
             }
-            delta *= num2;
+            delta *= share;
             _fictiveSliderPosDelta += delta;
         }
         else
@@ -233,18 +233,18 @@ public class OriginalSpinner : SpriteBase
 
     private void UpdateSliderBlur()
     {
-        float num = 0f;
+        float blurOffset = 0f;
         if (uv_blur_levels > 0)
         {
             int i;
             for (i = 0; i < _blurSpeeds.Length && !(SliderSpeed < (float)_blurSpeeds[i]); i++)
             {
             }
-            num = (float)_blurDisplacement[i] * uv_width;
+            blurOffset = (float)_blurDisplacement[i] * uv_width;
         }
         // Offset is in texture UV units: pixel column times the pixel scale, divided by the scaled
         // texture width.
-        offset_x = (uv_left + num) * SpinnerPixelScale / texWidth;
+        offset_x = (uv_left + blurOffset) * SpinnerPixelScale / texWidth;
     }
 
     public override void OnBegin(Vector2 pos)
@@ -329,9 +329,9 @@ public class OriginalSpinner : SpriteBase
         // slider units.
         if (valueProvider != null && valueProvider.GetMaxSpeed() != -1)
         {
-            float num = Mathf.Abs(valueProvider.GetMaxSpeed() * _sliderScale);
-            _sliderSpeed = Mathf.Clamp(_sliderSpeed, 0f - num, num);
-            _touchSliderSpeed = Mathf.Clamp(_touchSliderSpeed, 0f - num, num);
+            float maxSpeed = Mathf.Abs(valueProvider.GetMaxSpeed() * _sliderScale);
+            _sliderSpeed = Mathf.Clamp(_sliderSpeed, 0f - maxSpeed, maxSpeed);
+            _touchSliderSpeed = Mathf.Clamp(_touchSliderSpeed, 0f - maxSpeed, maxSpeed);
         }
         UpdateSliderBlur();
     }
@@ -357,9 +357,9 @@ public class OriginalSpinner : SpriteBase
     /// </summary>
     public void UpdateSliderScale(float sliderScaleValue)
     {
-        float sliderScale = _sliderScale;
+        float oldScale = _sliderScale;
         _sliderScale = sliderScaleValue;
-        SliderSpeed *= _sliderScale / sliderScale;
+        SliderSpeed *= _sliderScale / oldScale;
     }
 
     public override void UpdateMesh()
@@ -383,9 +383,9 @@ public class OriginalSpinner : SpriteBase
     {
         // Vertical scroll goes through the material offset every frame instead of rebuilding the
         // mesh; the texture wrap mode is set to Repeat in GenerateMesh.
-        float num = (float)MathEx.Remainder(WholePixel(_sliderPos), repeat_height);
+        float repeatY = (float)MathEx.Remainder(WholePixel(_sliderPos), repeat_height);
         float num2 = uv_top;
-        offset_y = (num2 - num) * SpinnerPixelScale / texHeight;
+        offset_y = (num2 - repeatY) * SpinnerPixelScale / texHeight;
         GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(offset_x, offset_y));
     }
 
@@ -401,29 +401,29 @@ public class OriginalSpinner : SpriteBase
         }
         // Repeat wrap lets the offset scroll past the texture edge without visible seams.
         mainTexture.wrapMode = TextureWrapMode.Repeat;
-        float num = (float)MathEx.Remainder(_sliderPos, repeat_height);
-        Vector2 vector = ScaledUVSize();
-        texWidth = vector.x;
-        texHeight = vector.y;
+        float repeatY = (float)MathEx.Remainder(_sliderPos, repeat_height);
+        Vector2 scaledSize = ScaledUVSize();
+        texWidth = scaledSize.x;
+        texHeight = scaledSize.y;
         if (texWidth == 0f || texHeight == 0f)
         {
             Debug.Log("spinner:" + base.gameObject.name + " zero size texture");
             return;
         }
-        float num2 = 0.5f * size.x;
-        float num3 = 0.5f * size.y;
-        FillUV(UVs, 0f, (uv_top + num) * SpinnerPixelScale, uv_width * SpinnerPixelScale, uv_height * SpinnerPixelScale, texWidth, texHeight);
+        float halfWidth = 0.5f * size.x;
+        float halfHeight = 0.5f * size.y;
+        FillUV(UVs, 0f, (uv_top + repeatY) * SpinnerPixelScale, uv_width * SpinnerPixelScale, uv_height * SpinnerPixelScale, texWidth, texHeight);
         // The second UV set points at the fixed background area of the same texture.
         FillUV(UV2s, back_uv_left * SpinnerPixelScale, back_uv_top * SpinnerPixelScale, back_uv_width * SpinnerPixelScale, back_uv_height * SpinnerPixelScale, texWidth, texHeight);
         // Insets pull the quad edges inward from the size, in design pixels.
-        float num4 = (0f - num2) + insetMin.x * PixelScale;
-        float num5 = num2 - insetMax.x * PixelScale;
-        float num6 = (0f - num3) + insetMin.y * PixelScale;
-        float num7 = num3 - insetMax.y * PixelScale;
-        vertices[0] = new Vector3(num4, num6, 0f);
-        vertices[1] = new Vector3(num5, num6, 0f);
-        vertices[2] = new Vector3(num4, num7, 0f);
-        vertices[3] = new Vector3(num5, num7, 0f);
+        float left = (0f - halfWidth) + insetMin.x * PixelScale;
+        float right = halfWidth - insetMax.x * PixelScale;
+        float bottom = (0f - halfHeight) + insetMin.y * PixelScale;
+        float top = halfHeight - insetMax.y * PixelScale;
+        vertices[0] = new Vector3(left, bottom, 0f);
+        vertices[1] = new Vector3(right, bottom, 0f);
+        vertices[2] = new Vector3(left, top, 0f);
+        vertices[3] = new Vector3(right, top, 0f);
         mesh.vertices = vertices;
         mesh.uv = UVs;
         mesh.uv2 = UV2s;
