@@ -65,10 +65,10 @@ namespace Evrerel.SolarWalk
 			}
 		}
 
-		public SearchObjectGroup(string name, string t)
+		public SearchObjectGroup(string name, string type)
 		{
 			this.name = name;
-			_type = t;
+			_type = type;
 		}
 	}
 }

@@ -25,15 +25,15 @@ namespace Evrerel.SolarWalk
             {
                 AddSolarObject(section, parent, this);
             }
-            Dictionary<string, string> dictionary = new Dictionary<string, string>
+            Dictionary<string, string> groups = new Dictionary<string, string>
             {
                 { "dwarfs_asteroids", "dwarfs_asteroids" },
                 { "comets", "comets" }
             };
-            foreach (KeyValuePair<string, string> item2 in dictionary)
+            foreach (KeyValuePair<string, string> group in groups)
             {
-                string key = item2.Key;
-                SearchObjectGroup searchObjectGroup = new SearchObjectGroup(item2.Value, key);
+                string key = group.Key;
+                SearchObjectGroup searchObjectGroup = new SearchObjectGroup(group.Value, key);
                 SolarWalkSearchItem solarWalkSearchItem = new SolarWalkSearchItem(searchObjectGroup.tag, -1, isAccessible: true, isSelectable: false);
                 solarWalkSearchItem.displayName = Localization.Localize(searchObjectGroup.tag);
                 section.AddItem(solarWalkSearchItem);
@@ -57,18 +57,18 @@ namespace Evrerel.SolarWalk
             (item as SolarWalkSearchItem).skyObjectType = 0;
             section.AddItem(item);
             IEnumerable<Planet> moons = Provider.GetMoons(solarObject);
-            bool num = moons.Any();
+            bool hasMoons = moons.Any();
             // Always false, so only moons create a child tab.
             bool flag = false;
-            if (num || flag)
+            if (hasMoons || flag)
             {
                 SearchTab searchTab = item.AddChildren(new SearchTab(item.displayName, isSearchable: false), parent);
-                if (num)
+                if (hasMoons)
                 {
-                    SearchSection section2 = searchTab.AddSection();
-                    foreach (Planet item2 in moons)
+                    SearchSection moonSection = searchTab.AddSection();
+                    foreach (Planet moon in moons)
                     {
-                        AddSolarObject(section2, item2, searchTab);
+                        AddSolarObject(moonSection, moon, searchTab);
                     }
                 }
             }
@@ -87,13 +87,13 @@ namespace Evrerel.SolarWalk
         /// </summary>
         private void LoadType(string type)
         {
-            if (_children.TryGetValue(type, out var value))
+            if (_children.TryGetValue(type, out var childTab))
             {
-                SearchSection searchSection = value[0];
+                SearchSection searchSection = childTab[0];
                 searchSection.Clear();
                 foreach (Planet item in Provider.GetObjects(type))
                 {
-                    AddSolarObject(searchSection, item, value);
+                    AddSolarObject(searchSection, item, childTab);
                 }
             }
         }

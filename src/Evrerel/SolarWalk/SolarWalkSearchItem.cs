@@ -106,13 +106,13 @@ namespace Evrerel.SolarWalk
 			this.skyObjectTag = skyObjectTag;
 			// Satellites (type 1) use the short-name key; other types use "name_" plus the tag.
 			skyObjectName = Localization.Localize(((type == 1) ? "shortname_" : "name_") + skyObjectTag, "name");
-			string text = "syn_" + skyObjectTag;
-			string text2 = Localization.Localize(text, "name");
+			string synonymKey = "syn_" + skyObjectTag;
+			string synonym = Localization.Localize(synonymKey, "name");
 			// Localize seems to return the key unchanged when there is no entry; in that case no
 			// synonym comment is set.
-			if (text2 != text)
+			if (synonym != synonymKey)
 			{
-				comment = text2;
+				comment = synonym;
 			}
 			this.isAccessible = isAccessible;
 			this.isSelectable = isSelectable;
@@ -127,18 +127,18 @@ namespace Evrerel.SolarWalk
 
 		private Texture LoadIcon(string name)
 		{
-			string text = ((Utils.PixelScale(1) < 2f) ? string.Empty : "@2x");
+			string suffix = ((Utils.PixelScale(1) < 2f) ? string.Empty : "@2x");
 			if (skyObjectType == 0 || skyObjectType == -1)
 			{
-				return Resources.Load<Texture>($"Textures/Interface/Search/SolarSystem/{name}small{text}");
+				return Resources.Load<Texture>($"Textures/Interface/Search/SolarSystem/{name}small{suffix}");
 			}
 			if (skyObjectType == 1)
 			{
-				return Resources.Load<Texture>($"Textures/Interface/Search/Satellites/sat{name}{text}");
+				return Resources.Load<Texture>($"Textures/Interface/Search/Satellites/sat{name}{suffix}");
 			}
 			if (skyObjectType == 2)
 			{
-				return Resources.Load<Texture>($"Textures/Interface/Search/Stars/Star{text}");
+				return Resources.Load<Texture>($"Textures/Interface/Search/Stars/Star{suffix}");
 			}
 			return null;
 		}

@@ -72,23 +72,23 @@ namespace Evrerel.SolarWalk
             {
                 if (planet != null)
                 {
-                    int num = Array.IndexOf(SolarSystem.Instance.primaryPlanets, planet);
+                    int primaryIndex = Array.IndexOf(SolarSystem.Instance.primaryPlanets, planet);
                     // Objects with pEm are comets and are handled in the second pass, as are
                     // dwarfs and asteroids; neither becomes a moon.
                     if (!(planet.pEm != null) && !planet.IsDwarfOrAsteroid)
                     {
-                        if (num < 0 && !planet.IsArtificialSatellite)
+                        if (primaryIndex < 0 && !planet.IsArtificialSatellite)
                         {
-                            int num2 = Array.IndexOf(SolarSystem.Instance.primaryPlanets, planet.ParentPlanet);
+                            int parentIndex = Array.IndexOf(SolarSystem.Instance.primaryPlanets, planet.ParentPlanet);
                             // Moons whose parent is pluto_b are filed under Pluto, and pluto_b
                             // itself is never listed as a moon.
-                            if (num2 == -1 && planet.ParentPlanet.name == "pluto_b")
+                            if (parentIndex == -1 && planet.ParentPlanet.name == "pluto_b")
                             {
-                                num2 = Array.IndexOf(SolarSystem.Instance.primaryPlanets, SolarSystem.Instance.pluto);
+                                parentIndex = Array.IndexOf(SolarSystem.Instance.primaryPlanets, SolarSystem.Instance.pluto);
                             }
-                            if (num2 != -1 && planet.name != "pluto_b")
+                            if (parentIndex != -1 && planet.name != "pluto_b")
                             {
-                                children[num2].Add(planet);
+                                children[parentIndex].Add(planet);
                             }
                         }
                         else if (planet.IsArtificialSatellite)
@@ -101,16 +101,16 @@ namespace Evrerel.SolarWalk
 
 			for (int j = 0; j < SolarSystem.Instance.primaryPlanets.Length; j++)
 			{
-				Planet planet2 = SolarSystem.Instance.primaryPlanets[j];
-				if (planet2 != null)
+				Planet primary = SolarSystem.Instance.primaryPlanets[j];
+				if (primary != null)
 				{
 					if (children[j].Count == 0)
 					{
-						topObjects.Add(planet2);
+						topObjects.Add(primary);
 					}
 					else
 					{
-						topObjects.Add(planet2);
+						topObjects.Add(primary);
 					}
 				}
 			}
