@@ -346,7 +346,7 @@ public class DynamicLabel : Control
     {
         GameObject p = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Interface/Buttons/" + prefabName));
         p.name = prefabName;
-        Button b = (Button)p.GetComponent<Button>();
+        Button b = p.GetComponent<Button>();
         // Placing the button one unit toward the camera draws it in front of the label.
         b.transform.position = transform.position - Vector3.forward;
         b.transform.parent = transform;

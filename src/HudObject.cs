@@ -93,7 +93,7 @@ public class HudObject : MonoBehaviour
             return null;
         }
 
-        GameObject clone = Instantiate(_hudTargetObject) as GameObject;
+        GameObject clone = Instantiate(_hudTargetObject);
         clone.transform.parent = _hudTargetObject.transform.parent;
 
         if (!_hudTargetObject.activeSelf)

@@ -237,10 +237,10 @@ public class OriginalSpinner : SpriteBase
         if (uv_blur_levels > 0)
         {
             int i;
-            for (i = 0; i < _blurSpeeds.Length && !(SliderSpeed < (float)_blurSpeeds[i]); i++)
+            for (i = 0; i < _blurSpeeds.Length && !(SliderSpeed < _blurSpeeds[i]); i++)
             {
             }
-            blurOffset = (float)_blurDisplacement[i] * uv_width;
+            blurOffset = _blurDisplacement[i] * uv_width;
         }
         // Offset is in texture UV units: pixel column times the pixel scale, divided by the scaled
         // texture width.

@@ -20,10 +20,10 @@ public class SimpleSprite : MonoBehaviour
     {
         meshFilter = GetComponent<MeshFilter>();
         // Kept as a fallback even though RequireComponent normally guarantees both components.
-        if (!(bool)meshFilter)
+        if (!meshFilter)
             meshFilter = gameObject.AddComponent<MeshFilter>();
         meshRenderer = GetComponent<MeshRenderer>();
-        if (!(bool)meshRenderer)
+        if (!meshRenderer)
             meshRenderer = gameObject.AddComponent<MeshRenderer>();
         meshRenderer.sharedMaterial = material;
 
@@ -74,7 +74,7 @@ public class SimpleSprite : MonoBehaviour
     public void UpdateColors()
     {
         Mesh mesh = meshFilter.sharedMesh;
-        if ((bool)mesh)
+        if (mesh)
             mesh.colors = new[] { color, color, color, color };
     }
 }

@@ -83,7 +83,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 	Evrerel.SolarWalk.SolarWalkSearchProvider _searchProvider;
 
 	public static Evrerel.Interface.Button CreateButton(string prefab, Evrerel.Interface.Control.anchor anchor_x, Evrerel.Interface.Control.anchor anchor_y, Transform parent, Evrerel.Interface.Button.OnClickDelegate dlg) {
-		GameObject obj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Interface/Buttons/" + prefab));
+		GameObject obj = Instantiate(Resources.Load<GameObject>("Prefabs/Interface/Buttons/" + prefab));
 		obj.name = prefab;
 		Evrerel.Interface.Button _button = obj.GetComponent<Evrerel.Interface.Button>();
 		_button.transform.position = parent.position - Vector3.forward;

@@ -225,7 +225,7 @@ namespace Evrerel.SolarWalk
                 // Picks a random index by rounding r*(Count-1), so the first and last facts get
                 // half the weight of the others. With 3 facts, r<0.25 gives 0, 0.25..0.75 gives 1,
                 // and r>=0.75 gives 2.
-                int idx = (int)(r * (float)(facts.Count - 1) + 0.5f);
+                int idx = (int)(r * (facts.Count - 1) + 0.5f);
 
                 return facts[idx];
             }

@@ -166,7 +166,7 @@ namespace Evrerel.SolarWalk
         void OrientationChanged() {
             // The bottom safe-zone inset from the platform is in screen pixels and is turned into
             // interface units here.
-            maxInset = (float)SafeZones.GetInterfaceSafeZoneInsets().bottom / PixelScale;
+            maxInset = SafeZones.GetInterfaceSafeZoneInsets().bottom / PixelScale;
         }
     }
 }

@@ -211,7 +211,7 @@ namespace Evrerel.SolarWalk
 				value.isSearchable = true;
 				items[skyObject.name] = value;
 				// Reference comparison, not content equality.
-				if ((object)items == SearchItems)
+				if (items == SearchItems)
 				{
 					AddToSearchableItems(value);
 				}
