@@ -384,8 +384,7 @@ public class OriginalSpinner : SpriteBase
         // Vertical scroll goes through the material offset every frame instead of rebuilding the
         // mesh; the texture wrap mode is set to Repeat in GenerateMesh.
         float repeatY = (float)MathEx.Remainder(WholePixel(_sliderPos), repeat_height);
-        float num2 = uv_top;
-        offset_y = (num2 - repeatY) * SpinnerPixelScale / texHeight;
+        offset_y = (uv_top - repeatY) * SpinnerPixelScale / texHeight;
         GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(offset_x, offset_y));
     }
 

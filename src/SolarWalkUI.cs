@@ -634,9 +634,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 
 	public bool AdsSupported {
 		get {
-			bool result = true;
-
-			return result;
+			return true;
 		}
 	}
 
@@ -831,8 +829,7 @@ public class SolarWalkUI : Evrerel.Interface.Control, IMenuController
 	}
 
 	bool IMenuController.IsItemEnabled(string name) {
-		bool category = true;
-		return category;
+		return true;
 	}
 
 	T GetParameter<T>(string name, Dictionary<string, MenuParameter<T>> parameters) {

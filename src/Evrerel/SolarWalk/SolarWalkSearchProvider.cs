@@ -67,7 +67,6 @@ namespace Evrerel.SolarWalk
 			{
 				children[i] = new List<Planet>();
 			}
-			Planet theOnlyPlanet = SolarSystem.TheOnlyPlanet;
             foreach (Planet planet in SolarSystem.Instance.AllPlanets)
             {
                 if (planet != null)
