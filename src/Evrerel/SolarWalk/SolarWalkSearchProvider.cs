@@ -250,7 +250,7 @@ namespace Evrerel.SolarWalk
 				return false;
 			}
 			// The placeholder row is accepted but does not raise ItemSelected.
-			if (searchItem.name == "NOTHING_FOUND")
+			if (searchItem.name == NOTHING_FOUND)
 			{
 				return true;
 			}
