@@ -5,8 +5,6 @@ using System;
 using Evrerel.MathLib;
 using System.Linq;
 using System.IO;
-using System.Collections.Generic;
-using System;
 using Evrerel.Interface;
 using Evrerel.Interface.Menu;
 
