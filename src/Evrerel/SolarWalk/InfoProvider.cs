@@ -418,20 +418,20 @@ namespace Evrerel.SolarWalk
 			}
 			
 			// Build key for legend link
-			string key2 = "legend_link_" + _iObject.objectTag;
+			string linkKey = "legend_link_" + _iObject.objectTag;
 
 			// Localize
-			string localString2 = Localization.Localize(key2, "info");
+			string localLink = Localization.Localize(linkKey, "info");
 			// A legend without a link still shows; the link is set to empty.
-			if (key2 == localString2 || localString2.Length == 0)
+			if (linkKey == localLink || localLink.Length == 0)
 			{
 				// mythLink is only assigned once a legend is found, so with no legend it keeps the
 				// previous object's value.
-				localString2 = string.Empty;
+				localLink = string.Empty;
 			}
 			
 			mythBody = localString;
-			mythLink = localString2;
+			mythLink = localLink;
 		}
 
 		private void UpdateFigures()
