@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-using UAw = Evrerel.Service.Analytics;
-
 namespace Evrerel.Service
 {
     /// <summary>

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-using UAw = Evrerel.Service.Analytics;
-
 namespace Evrerel.Service
 {
     /// <summary>
@@ -163,7 +161,7 @@ namespace Evrerel.Service
 
             if (!string.IsNullOrEmpty(errMessage) || dict.Count == 0)
             {
-                UAw.LogEvent("Ad", "Error", string.IsNullOrEmpty(errMessage) ? "No infos" : errMessage, true);
+                Analytics.LogEvent("Ad", "Error", string.IsNullOrEmpty(errMessage) ? "No infos" : errMessage, true);
             }
 
             // look for differences
@@ -241,7 +239,7 @@ namespace Evrerel.Service
                         if (index != -1)
                         {
                             Debug.Log("AdsWaterfall " + info.adUnits[index].Name + " " + index);
-                            UAw.LogEvent("AdsWaterfall", info.adUnits[index].Name, index.ToString(), true);
+                            Analytics.LogEvent("AdsWaterfall", info.adUnits[index].Name, index.ToString(), true);
                         }
                     }
                 };
@@ -254,7 +252,7 @@ namespace Evrerel.Service
 
                 interstitial.OnAdFailedToLoad += (sender, e) =>
                 {
-					UAw.LogEvent("Ad", "FailedToLoad", true);
+					Analytics.LogEvent("Ad", "FailedToLoad", true);
                 };
 
                 interstitials[adId] = interstitial;
@@ -333,10 +331,10 @@ namespace Evrerel.Service
 
 		private void TryToShowInterstitial(AdInfo info)
 		{
-            UAw.LogEvent("Ad", "Try", info.adID, true);
+            Analytics.LogEvent("Ad", "Try", info.adID, true);
 			if (adCenter.ShouldDelayAd(info.adID))
             {
-                UAw.LogEvent("Ad", "Delay", info.adID, true);
+                Analytics.LogEvent("Ad", "Delay", info.adID, true);
                 // Delays are counted per AdInfo; a config change replaces AdInfo and resets the
                 // counts.
                 info.delayed++;
@@ -345,21 +343,21 @@ namespace Evrerel.Service
 
             if (adCenter.ShouldIgnoreAd(info.adID))
             {
-                UAw.LogEvent("Ad", "Ignore", info.adID, true);
+                Analytics.LogEvent("Ad", "Ignore", info.adID, true);
                 return;
             }
 
             InterstitialWaterfall interstitial;
             if (interstitials.TryGetValue(info.adID, out interstitial) && interstitial != null && interstitial.IsLoaded)
             {
-                UAw.LogEvent("Ad", "Show", info.adID, true);
+                Analytics.LogEvent("Ad", "Show", info.adID, true);
 
                 info.shown++;
                 interstitial.Show();
             }
             else
             {
-                UAw.LogEvent("Ad", "NotLoaded", info.adID, true);
+                Analytics.LogEvent("Ad", "NotLoaded", info.adID, true);
                 RequestInterstitial(info.adID);
             }
 		}
