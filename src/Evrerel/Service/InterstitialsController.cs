@@ -72,11 +72,11 @@ namespace Evrerel.Service
                 var lst = adCenter.Rules as List<object>;
                 foreach (var item in lst)
                 {
-                    var dict_ = item as Dictionary<string, object>;
+                    var block = item as Dictionary<string, object>;
                     object obj;
                     var adID = string.Empty;
 
-                    if (dict_.TryGetValue("adID", out obj))
+                    if (block.TryGetValue("adID", out obj))
                     {
                         adID = obj as string;
                     }
@@ -86,7 +86,7 @@ namespace Evrerel.Service
                         continue;
                     }
 
-                    if (!dict_.ContainsKey("adUnits"))
+                    if (!block.ContainsKey("adUnits"))
                     {
                         Debug.LogError("Ad " + adID + " has no adUnits tag");
                         continue;
@@ -95,7 +95,7 @@ namespace Evrerel.Service
                     var ad_units = new List<AdUnit>();
 
                     // Entries that are not dictionaries are dropped silently by OfType.
-                    foreach (var d in (dict_["adUnits"] as List<object>).OfType<Dictionary<string, object>>())
+                    foreach (var d in (block["adUnits"] as List<object>).OfType<Dictionary<string, object>>())
                     {
                         d.TryGetValue("type", out obj);
                         if (obj == null)
@@ -173,9 +173,9 @@ namespace Evrerel.Service
                 // Every waterfall is rebuilt even if only one entry changed. Destroying a
                 // waterfall destroys its ad objects, so the cache is emptied and they are made
                 // anew.
-                foreach (var win in interstitials.Values)
+                foreach (var waterfall in interstitials.Values)
                 {
-                    win.Destroy();
+                    waterfall.Destroy();
                 }
 
                 interstitials.Clear();
@@ -373,9 +373,9 @@ namespace Evrerel.Service
                 this.adCenter.Destroy();
             }
 
-            foreach (var win in interstitials.Values)
+            foreach (var waterfall in interstitials.Values)
             {
-                win.Destroy();
+                waterfall.Destroy();
             }
         }
 
