@@ -104,9 +104,7 @@ namespace Evrerel.Service
         {
             if (OnAdFailedToLoad != null)
             {
-                var adArgs = new InterstitialAdFailedToLoadEventArgs();
-                adArgs.Message = args.Message;
-                OnAdFailedToLoad(this, adArgs);
+                OnAdFailedToLoad(this, new InterstitialAdFailedToLoadEventArgs(args.Message));
             }
         }
 

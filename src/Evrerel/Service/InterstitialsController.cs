@@ -274,8 +274,7 @@ namespace Evrerel.Service
                 }
             }
 
-            var waterfall = new InterstitialWaterfall(adList);
-            return waterfall;
+            return new InterstitialWaterfall(adList);
         }
 
         /// <summary>
