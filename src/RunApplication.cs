@@ -98,7 +98,7 @@ public class RunApplication : MonoBehaviour
         ++instance.currentStep;
         // Progress is currentStep/stepsCount; with the default 5 steps, Start's step reports 0.2
         // and the first Update's step reports 0.4.
-        ExternalFunctions.SetProgress(((float)instance.currentStep) / ((float)instance.stepsCount));
+        ExternalFunctions.SetProgress((float)instance.currentStep / instance.stepsCount);
         // Once the count is reached the loader hides the camera, forces progress to 1 and destroys
         // itself, so later Step calls return early.
         if (instance.currentStep >= instance.stepsCount)

@@ -190,7 +190,7 @@ namespace Evrerel.Service
             var blocksTarget = (int)(Mathf.Clamp01(1f - block.adProbability) * length + 0.5f);
             // Skips still owed divided by tries left, e.g. 3 owed with 10 left gives 0.3; it
             // reaches 1 or more when the remaining tries must all be skipped.
-            float prob = (float)(blocksTarget - block.blocks) / (float)(length - block.tries);
+            float prob = (float)(blocksTarget - block.blocks) / (length - block.tries);
             if (prob < 1f)
             {
                 // coef raised to the skips still owed reshapes the chance early in the window.

@@ -69,11 +69,11 @@ namespace Evrerel.Service.Gallery
                 int widthDiff = Math.Abs(size.x - targetWidth);
                 if (best == null || widthDiff <= Math.Abs(best.Value.x - targetWidth))
                 {
-                    best = new Vector2I?(size);
+                    best = size;
                 }
                 if (closest == null || widthDiff < Math.Abs(closest.Value.x - targetWidth))
                 {
-                    closest = new Vector2I?(size);
+                    closest = size;
                 }
             }
             // The thumbnail pass starts from the screen-pass winner, so that size stays unless a
@@ -86,11 +86,11 @@ namespace Evrerel.Service.Gallery
                     int widthDiff = Math.Abs(size.x - targetWidth);
                     if (best == null || widthDiff <= Math.Abs(best.Value.x - targetWidth))
                     {
-                        best = new Vector2I?(size);
+                        best = size;
                     }
                     if (closest == null || widthDiff < Math.Abs(closest.Value.x - targetWidth))
                     {
-                        closest = new Vector2I?(size);
+                        closest = size;
                     }
                 }
                 if (best == null)
