@@ -15,7 +15,7 @@ namespace Evrerel.Service
         /// Size of the window over which ShouldIgnoreAd spreads its skips; tries and blocks reset
         /// after this many calls.
         /// </summary>
-        private readonly int length = 10;
+        private readonly int windowLength = 10;
         private Dictionary<string, AdBlock> ads = new Dictionary<string, AdBlock>();
         private float mediumSessionLength;
         private object rules;
@@ -187,10 +187,10 @@ namespace Evrerel.Service
 
             // Target skips per window, rounded: adProbability 0.7 gives (0.3 * 10 + 0.5) cast to
             // int = 3.
-            var blocksTarget = (int)(Mathf.Clamp01(1f - block.adProbability) * length + 0.5f);
+            var blocksTarget = (int)(Mathf.Clamp01(1f - block.adProbability) * windowLength + 0.5f);
             // Skips still owed divided by tries left, e.g. 3 owed with 10 left gives 0.3; it
             // reaches 1 or more when the remaining tries must all be skipped.
-            float prob = (float)(blocksTarget - block.blocks) / (length - block.tries);
+            float prob = (float)(blocksTarget - block.blocks) / (windowLength - block.tries);
             if (prob < 1f)
             {
                 // coef raised to the skips still owed reshapes the chance early in the window.
@@ -212,7 +212,7 @@ namespace Evrerel.Service
 
             // Closing the window resets both counters, so each 10-call window aims at the same
             // target.
-            if (block.tries == length)
+            if (block.tries == windowLength)
             {
                 block.tries = 0;
                 block.blocks = 0;
