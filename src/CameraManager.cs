@@ -281,8 +281,8 @@ public class CameraManager : BaseCameraManager
 			}
 			else if (cameraManagerDisplayMode == States.DisplayMode.StereoTV)
 			{
-				BaseCameraManager.UpdateSideCamera (Main.Left.gameObject.gameObject, MainCamera.gameObject, separation, focusPoint, MainUp, true);
-				BaseCameraManager.UpdateSideCamera (Main.Right.gameObject.gameObject, MainCamera.gameObject, separation, focusPoint, MainUp, false);
+				BaseCameraManager.UpdateSideCamera (Main.Left.gameObject, MainCamera.gameObject, separation, focusPoint, MainUp, true);
+				BaseCameraManager.UpdateSideCamera (Main.Right.gameObject, MainCamera.gameObject, separation, focusPoint, MainUp, false);
 				// The star stereo focus runs from 2e5 to 4e14 as Distance goes from 0 to
 				// MAX_CAMERA_DISTANCE. At half the maximum it is about 2e14, and signCoef is 0.35%
 				// of it.
